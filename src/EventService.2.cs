@@ -7,7 +7,7 @@ using System.Net;
 using System.Data.SqlClient;
 using System.Web.Script.Serialization;
 using System.Globalization;
-using evleren;
+using gift2humanity;
 using Newtonsoft.Json;
 
 namespace wcfhumanity

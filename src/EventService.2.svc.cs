@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Net;
 using System.ServiceModel.Activation;
-using wcfhumanity.Entities.Json;
 
 namespace wcfhumanity
 {

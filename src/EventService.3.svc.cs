@@ -120,7 +120,7 @@ namespace wcfhumanity
                             //Set profile image name
                             strWareHouseImage = RegistartionId.ToString() + "_" + date + ".jpg";
                             //Set path
-                            string path = System.Web.HttpContext.Current.Server.MapPath("profile-images/" + strWareHouseImage);
+                            string path = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath, "profile-images/" + strWareHouseImage);
 
                             //write bytes to called path
                             File.WriteAllBytes(path, bytes);
@@ -564,7 +564,7 @@ namespace wcfhumanity
                             //Set event image name
                             strWareHouseImage = EventId.ToString() + "_" + date + ".jpg";
                             //Set path
-                            string path = System.Web.HttpContext.Current.Server.MapPath("event-images/" + strWareHouseImage);
+                            string path = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath, "event-images/" + strWareHouseImage);
 
                             //write bytes to called path
                             File.WriteAllBytes(path, bytes);
@@ -835,6 +835,11 @@ namespace wcfhumanity
                 DataTable dtPost = result.Tables[0];
                 string LoginId = dtPost.Rows[0].ItemArray[0].ToString();                
                 int intResult = gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_Add_User_Policy",new object[] {LoginId });
+                row = new Dictionary<string, object>();
+                row.Add("Status", "Success");
+                row.Add("StatusMsg", "Success");
+                rowsList.Add(row);
+                returnData = serializer.Serialize(rowsList);
             }
             catch (Exception ex)
             {

@@ -6,7 +6,7 @@ using System.Web.Script.Serialization;
 using System.Data;
 using System.Data.SqlClient;
 
-using evleren;
+using gift2humanity;
 
 namespace wcfhumanity
 {

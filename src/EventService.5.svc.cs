@@ -1,4 +1,4 @@
-using evleren;
+using gift2humanity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;

@@ -11,7 +11,7 @@ using System.Web.Management;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.Script.Serialization;
-using evleren;
+using gift2humanity;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
@@ -245,7 +245,11 @@ namespace wcfhumanity
                     List<SqlParameter> mySqlParameter = new List<SqlParameter>();
                     mySqlParameter = SqlHelper.Set_SQL_Parameters(myParameter, myValue);
                     ServiceID = SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "Service_Save", mySqlParameter.ToArray());
-   
+                    resultErrObj = new Dictionary<String, Object>();
+                    resultErrObj.Add("Status", "Success");
+                    resultErrObj.Add("StatusMsg", "Success");
+                    listErrObj.Add(resultErrObj);
+                    jsonResult = Jserializer.Serialize(listErrObj);
                 }
                 else
                 {
@@ -291,7 +295,11 @@ namespace wcfhumanity
                     List<SqlParameter> mySqlParameter = new List<SqlParameter>();
                     mySqlParameter = SqlHelper.Set_SQL_Parameters(myParameter, myValue);
                     ServiceID = SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "Service_Save", mySqlParameter.ToArray());
-
+                    resultErrObj = new Dictionary<String, Object>();
+                    resultErrObj.Add("Status", "Success");
+                    resultErrObj.Add("StatusMsg", "Success");
+                    listErrObj.Add(resultErrObj);
+                    jsonResult = Jserializer.Serialize(listErrObj);
                 }
                 else
                 {
@@ -330,7 +338,11 @@ namespace wcfhumanity
                     List<SqlParameter> mySqlParameter = new List<SqlParameter>();
                     mySqlParameter = SqlHelper.Set_SQL_Parameters(myParameter, myValue);
                     ServiceID = SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, "Service_Delete", mySqlParameter.ToArray());
-
+                    resultErrObj = new Dictionary<String, Object>();
+                    resultErrObj.Add("Status", "Success");
+                    resultErrObj.Add("StatusMsg", "Success");
+                    listErrObj.Add(resultErrObj);
+                    jsonResult = Jserializer.Serialize(listErrObj);
                 }
                 else
                 {
