@@ -11,7 +11,7 @@ DB_PORT=3307   # the port in web/Web.config's connection string
 
 missing=()
 for p in apache2 libapache2-mod-mono mono-apache-server4 mono-devel mariadb-server mariadb-client curl; do
-  dpkg -s "$p" >/dev/null 2>&1 || missing+=("$p")
+  dpkg-query -W -f='${Status}' "$p" 2>/dev/null | grep -q 'install ok installed' || missing+=("$p")
 done
 if [ ${#missing[@]} -gt 0 ]; then
   apt-get update -q
@@ -21,9 +21,15 @@ fi
 dotnet build src/wcfhumanity.csproj -c Release -nologo -v q
 
 # Stop what an earlier start left running.
-if [ -f "$RUN/apache2.pid" ]; then apache2 -f "$RUN/apache2.conf" -k stop 2>/dev/null || true; sleep 1; fi
+stop() {
+  [ -f "$1" ] || return 0
+  local pid; pid=$(cat "$1")
+  kill "$pid" 2>/dev/null || true
+  for i in $(seq 60); do kill -0 "$pid" 2>/dev/null || return 0; sleep 0.5; done
+}
+stop "$RUN/apache2.pid"
 pkill -f "mod-mono-server4.*$RUN" 2>/dev/null || true
-if [ -S "$RUN/mariadb.sock" ]; then mariadb-admin --socket="$RUN/mariadb.sock" -uroot shutdown 2>/dev/null || true; fi
+stop "$RUN/mariadb.pid"
 rm -rf "$RUN"
 mkdir -p "$RUN/mono"
 
