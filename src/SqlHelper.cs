@@ -65,18 +65,13 @@ namespace gift2humanity
                 if (namedParameters != null)
                 {
                     foreach (SqlParameter p in namedParameters)
-                        cmd.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
+                        cmd.Parameters.AddWithValue(p.ParameterName, p.Value);
                 }
                 if (parameterValues != null)
                 {
                     MySqlCommandBuilder.DeriveParameters(cmd);
-                    int i = 0;
-                    foreach (MySqlParameter p in cmd.Parameters)
-                    {
-                        if (p.Direction == ParameterDirection.ReturnValue) continue;
-                        p.Value = i < parameterValues.Length ? (parameterValues[i] ?? DBNull.Value) : DBNull.Value;
-                        i++;
-                    }
+                    for (int i = 0; i < parameterValues.Length; i++)
+                        cmd.Parameters[i].Value = parameterValues[i] ?? DBNull.Value;
                 }
                 return execute(cmd);
             }
