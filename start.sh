@@ -4,7 +4,6 @@
 # starts Apache with mod_mono (in place of IIS) on 127.0.0.1. Prints the service's URL.
 set -euo pipefail
 cd "$(dirname "$0")"
-ROOT=$(pwd)
 RUN=${WCF_RUN_DIR:-/tmp/wcfhumanity}
 PORT=${WCF_PORT:-8088}
 DB_PORT=3307   # the port in web/Web.config's connection string

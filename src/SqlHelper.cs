@@ -14,7 +14,7 @@ namespace gift2humanity
         {
             List<SqlParameter> parameters = new List<SqlParameter>();
             for (int i = 0; i < names.Length; i++)
-                parameters.Add(new SqlParameter(names[i], values[i] ?? DBNull.Value));
+                parameters.Add(new SqlParameter(names[i], values[i]));
             return parameters;
         }
 
