@@ -56,6 +56,8 @@ CREATE TABLE Login (
   MobileNo VARCHAR(20) NOT NULL,
   Password VARCHAR(1000) NOT NULL DEFAULT '',
   FirstTimePasswordChanged TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  SessionStamp VARCHAR(64) NOT NULL DEFAULT '',
+  SessionTime DATETIME NULL,
   CreateDateTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
   KEY (MobileNo),
   KEY (RegistartionId)
@@ -307,6 +309,17 @@ BEGIN
   SELECT l.LoginId, l.Password FROM Login l WHERE l.MobileNo = MobileNo;
 END //
 
+-- Sessions: User_login draws a stamp, from which the SessionId is derived; it lapses after 30 days or at the next login.
+CREATE PROCEDURE Login_Session_Save(IN p_LoginId BIGINT, IN p_SessionStamp VARCHAR(64))
+BEGIN
+  UPDATE Login SET SessionStamp = p_SessionStamp, SessionTime = NOW() WHERE LoginId = p_LoginId;
+END //
+
+CREATE PROCEDURE Login_Session_Get(IN p_LoginId VARCHAR(20))
+BEGIN
+  SELECT SessionStamp FROM Login WHERE LoginId = p_LoginId AND SessionTime > NOW() - INTERVAL 30 DAY;
+END //
+
 CREATE PROCEDURE SP_Get_LoginId_By_MobileNo(IN MobileNo VARCHAR(20))
 BEGIN
   SELECT l.LoginId FROM Login l WHERE l.MobileNo = MobileNo;
@@ -445,7 +458,10 @@ CREATE PROCEDURE EventMaster_Save(IN EventId BIGINT, IN LoginId BIGINT, IN Event
   IN EventCelebrateOrgMobile1 VARCHAR(20), IN EventCelebrateOrgMobile2 VARCHAR(20), IN EventCelebrateOrgEmail1 VARCHAR(200),
   IN EventCelebrateOrgEmail2 VARCHAR(200), IN EventDetails TEXT)
 BEGIN
-  IF EXISTS (SELECT 1 FROM EventMaster e WHERE e.EventId = EventId) THEN
+  IF EXISTS (SELECT 1 FROM EventMaster e WHERE e.EventId = EventId AND e.LoginId <> LoginId) THEN
+    -- Another login's event: left as it is.
+    SELECT 0;
+  ELSEIF EXISTS (SELECT 1 FROM EventMaster e WHERE e.EventId = EventId) THEN
     UPDATE EventMaster e SET e.LoginId = LoginId, e.EventDate = EventDate, e.EventTitle = EventTitle, e.EventAddress = EventAddress,
       e.OrgName = OrgName, e.HandlerName = HandlerName, e.HandlerAddress = HandlerAddress, e.HandlerMobile1 = HandlerMobile1,
       e.HandlerMobile2 = HandlerMobile2, e.HandlerEmail1 = HandlerEmail1, e.HandlerEmail2 = HandlerEmail2, e.EventType = EventType,
@@ -486,13 +502,16 @@ BEGIN
   DELETE FROM Beneficial WHERE EventId = p_EventId;
 END //
 
-CREATE PROCEDURE SP_Delete_Event_By_EventID(IN p_EventId BIGINT)
+CREATE PROCEDURE SP_Delete_Event_By_EventID(IN p_EventId BIGINT, IN p_LoginId BIGINT)
 BEGIN
-  DELETE FROM EventwiseService WHERE EventId = p_EventId;
-  DELETE FROM Beneficial WHERE EventId = p_EventId;
-  DELETE FROM EventImage WHERE EventId = p_EventId;
-  -- Last, so that the affected-row count the caller gets is that of the event itself.
-  DELETE FROM EventMaster WHERE EventId = p_EventId;
+  -- Only the login's own event; another's is left, and the caller gets no affected rows.
+  IF EXISTS (SELECT 1 FROM EventMaster WHERE EventId = p_EventId AND LoginId = p_LoginId) THEN
+    DELETE FROM EventwiseService WHERE EventId = p_EventId;
+    DELETE FROM Beneficial WHERE EventId = p_EventId;
+    DELETE FROM EventImage WHERE EventId = p_EventId;
+    -- Last, so that the affected-row count the caller gets is that of the event itself.
+    DELETE FROM EventMaster WHERE EventId = p_EventId;
+  END IF;
 END //
 
 CREATE PROCEDURE SP_Share_EventDetails(IN p_EventId BIGINT, IN p_MobileNo VARCHAR(20))
@@ -521,12 +540,21 @@ BEGIN
   SELECT EventId, EventTitle, EventDate, OrgName FROM EventMaster WHERE EventDate >= CURDATE() ORDER BY EventDate, EventId;
 END //
 
-CREATE PROCEDURE SP_Event_View_By_EventID(IN p_EventId BIGINT)
+CREATE PROCEDURE SP_Event_View_By_EventID(IN p_EventId BIGINT, IN p_LoginId BIGINT)
 BEGIN
-  SELECT EventId, EventTitle, EventAddress, EventDate, OrgName, HandlerName, HandlerAddress, HandlerMobile1, HandlerMobile2,
-    HandlerEmail1, HandlerEmail2, EventType, NoOfMembers, EventCelebrateOrgName, EventCelebrateOrgAddress, EventCelebrateOrgMobile1,
-    EventCelebrateOrgMobile2, EventCelebrateOrgEmail1, EventCelebrateOrgEmail2, EventDetails, CreateDateTime
-  FROM EventMaster WHERE EventId = p_EventId;
+  -- Phones and emails go to the event's own login, and to others as far as the owner's policy shares them.
+  SELECT e.EventId, e.EventTitle, e.EventAddress, e.EventDate, e.OrgName, e.HandlerName, e.HandlerAddress,
+    IF(e.LoginId = p_LoginId OR p.ShareMobileNo, e.HandlerMobile1, '') AS HandlerMobile1,
+    IF(e.LoginId = p_LoginId OR p.ShareMobileNo, e.HandlerMobile2, '') AS HandlerMobile2,
+    IF(e.LoginId = p_LoginId OR p.ShareEmailId, e.HandlerEmail1, '') AS HandlerEmail1,
+    IF(e.LoginId = p_LoginId OR p.ShareEmailId, e.HandlerEmail2, '') AS HandlerEmail2,
+    e.EventType, e.NoOfMembers, e.EventCelebrateOrgName, e.EventCelebrateOrgAddress,
+    IF(e.LoginId = p_LoginId OR p.ShareMobileNo, e.EventCelebrateOrgMobile1, '') AS EventCelebrateOrgMobile1,
+    IF(e.LoginId = p_LoginId OR p.ShareMobileNo, e.EventCelebrateOrgMobile2, '') AS EventCelebrateOrgMobile2,
+    IF(e.LoginId = p_LoginId OR p.ShareEmailId, e.EventCelebrateOrgEmail1, '') AS EventCelebrateOrgEmail1,
+    IF(e.LoginId = p_LoginId OR p.ShareEmailId, e.EventCelebrateOrgEmail2, '') AS EventCelebrateOrgEmail2,
+    e.EventDetails, e.CreateDateTime
+  FROM EventMaster e LEFT JOIN UserPolicy p ON p.LoginId = e.LoginId WHERE e.EventId = p_EventId;
 END //
 
 CREATE PROCEDURE SP_Event_View_By_LoginID(IN p_LoginId BIGINT)
@@ -580,9 +608,10 @@ BEGIN
   INSERT INTO EventImage (EventId, EventImageName) VALUES (p_EventId, p_EventImageName);
 END //
 
-CREATE PROCEDURE SP_Event_Image_Delete(IN p_EventImageId BIGINT)
+CREATE PROCEDURE SP_Event_Image_Delete(IN p_EventImageId BIGINT, IN p_LoginId BIGINT)
 BEGIN
-  DELETE FROM EventImage WHERE EventImageId = p_EventImageId;
+  -- Only an image of the login's own event.
+  DELETE i FROM EventImage i JOIN EventMaster e ON e.EventId = i.EventId WHERE i.EventImageId = p_EventImageId AND e.LoginId = p_LoginId;
 END //
 
 CREATE PROCEDURE SP_Event_Image_Get(IN p_EventId BIGINT)

@@ -214,6 +214,8 @@ namespace wcfhumanity
                         strReturn = serializer.Serialize(rows);
                         #endregion
                     }
+                    else
+                    { throw new Exception("organizationEvent_outside Not Created."); }
                 }
                 else
                 { throw new Exception("organizationEvent_outside Not Created."); }
@@ -277,7 +279,6 @@ namespace wcfhumanity
                     responsedata.Add("Status", "success");
                     responseDatalist.Add(responsedata);
                     strReturn = serializer.Serialize(responseDatalist);
-                    strReturn = strReturn.Replace("\\", "");
                     #endregion
 
                 }
@@ -315,6 +316,8 @@ namespace wcfhumanity
                        #region validate Args
                     DataTable dtRgt = ds.Tables[0];
                     if (!dtRgt.Columns.Contains("MobileNo")) throw new Exception("MobileNo is Missing");
+                    if (!dtRgt.Columns.Contains("LoginId")) throw new Exception("LoginId Is Missing");
+                    if (!dtRgt.Columns.Contains("SessionId")) throw new Exception("SessionId Missing");
                     #endregion
 
                 
@@ -322,7 +325,10 @@ namespace wcfhumanity
 
                     #region datatable to variable
                     string MobileNo = Convert.ToString(dtRgt.Rows[0]["MobileNo"]);
+                    string LoginId = Convert.ToString(dtRgt.Rows[0]["LoginId"]);
+                    string SessionId = Convert.ToString(dtRgt.Rows[0]["SessionId"]);
                     #endregion
+                    if (SessionId != Helper.Generate_N_Validate_Session(LoginId)) throw new Exception("SessionId Is Invalid.");
 
                     #region Check user login id by mobileno
                     string[] strTblColList = { "@MobileNo" };
@@ -334,6 +340,7 @@ namespace wcfhumanity
                     #region user
                     if (sessionLoginId > 0)
                     {
+                        if (sessionLoginId != Convert.ToInt64(LoginId)) throw new Exception("SessionId Is Invalid.");
                         if (ds.Tables[1].Rows.Count > 0)
                         {
                             DataTable dtEvent = ds.Tables[1];
@@ -416,6 +423,8 @@ namespace wcfhumanity
                                 }
 
                             }
+                            else
+                            { throw new Exception("Event Not Created."); }
                         }
                         else
                         { throw new Exception("Event Not Created."); }
@@ -436,7 +445,7 @@ namespace wcfhumanity
                         #region response  
                         row = new Dictionary<string, object>();
 
-                        row.Add("Status", "Success");
+                        row.Add("Status", "error");
                         row.Add("StatusMsg", "User Id Not Found..");
                         rows.Add(row);
                         strReturn = serializer.Serialize(rows);
@@ -560,7 +569,6 @@ namespace wcfhumanity
                         responseDatalist.Add(responsedata);
 
                         strReturn = serializer.Serialize(responseDatalist);
-                        strReturn = strReturn.Replace("\\", "");
                         #endregion
 
                     }
@@ -586,7 +594,7 @@ namespace wcfhumanity
                 #endregion
 
             }
-            return strReturn = strReturn.Replace("u0026", "&"); 
+            return strReturn = strReturn.Replace(@"\u0026", "&"); 
             
         }
 

@@ -58,6 +58,7 @@ namespace wcfhumanity
 
                                 if (responseForUserDets > 0)
                                 {
+                                    if (responseForUserDets != Convert.ToInt64(LoginId)) throw new Exception("SessionId Is Invalid.");
 
                                     if (ds.Tables[1].Rows.Count > 0)
                                 {
@@ -215,6 +216,10 @@ namespace wcfhumanity
 
                                         }
                                     }
+                                    else
+                                    {
+                                        throw new Exception("Event Not Updated.");
+                                    }
                                 }
 
                                 else
@@ -231,7 +236,7 @@ namespace wcfhumanity
                             else
                             {
                                 dictSubGenerated = new Dictionary<string, object>();
-                                dictSubGenerated.Add("Status", "Success");
+                                dictSubGenerated.Add("Status", "error");
                                 dictSubGenerated.Add("StatusMsg", "User Id Not Found..");
                                 dictGenerated.Add(dictSubGenerated);
                                 json = jsSerializer.Serialize(dictGenerated);
@@ -301,7 +306,7 @@ namespace wcfhumanity
 
                 if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                 {
-                    long Response = SqlHelper.ExecuteNonQuery(connString, "SP_Delete_Event_By_EventID", new object[] { Convert.ToInt64(EventId) });
+                    long Response = SqlHelper.ExecuteNonQuery(connString, "SP_Delete_Event_By_EventID", new object[] { Convert.ToInt64(EventId), Convert.ToInt64(LoginId) });
                     if (Response > 0)
                     {
                         dictSubGenerated1 = new Dictionary<string, object>();
@@ -312,7 +317,6 @@ namespace wcfhumanity
 
                         json = jsSerializer.Serialize(dictSubGenerated2);
 
-                        json = json.Replace("\\", "");
                     }
                     else
                     {
@@ -338,7 +342,7 @@ namespace wcfhumanity
             }
 
 
-            return json.Replace("u0026", "&");
+            return json.Replace(@"\u0026", "&");
         }
 
         public string ShareEventInfo(string requestData)
@@ -463,7 +467,6 @@ namespace wcfhumanity
                         }
                         dictSubGenerated2.Add(dictSubGenerated1);
                         json = jsSerializer.Serialize(dictSubGenerated2);
-                        json = json.Replace("\\", "");
                     }
                     else
                     {
@@ -489,7 +492,7 @@ namespace wcfhumanity
             }
 
 
-            return json.Replace("u0026", "&");
+            return json.Replace(@"\u0026", "&");
         }
 
         public string GetAllEvent(string requestData)
@@ -548,7 +551,6 @@ namespace wcfhumanity
 
                     json = jsSerializer.Serialize(dictGenerated);
 
-                    json = json.Replace("\\", "");
                 }
                 else
                 {
@@ -568,7 +570,7 @@ namespace wcfhumanity
 
             }
 
-            return json.Replace("u0026", "&");
+            return json.Replace(@"\u0026", "&");
         }
 
         public string GetEventById(string requestData)
@@ -613,7 +615,7 @@ namespace wcfhumanity
 
                     if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                     {
-                        DataSet EventList = SqlHelper.ExecuteDataset(connString, "SP_Event_View_By_EventID", new object[] { Convert.ToInt64(EventId) });
+                        DataSet EventList = SqlHelper.ExecuteDataset(connString, "SP_Event_View_By_EventID", new object[] { Convert.ToInt64(EventId), Convert.ToInt64(LoginId) });
                         DataTable dt = EventList.Tables[0];
                         if (dt.Rows.Count > 0)
                         {
@@ -795,7 +797,6 @@ namespace wcfhumanity
 
                             json = jsSerializer.Serialize(dictGenerated);
 
-                            json = json.Replace("\\", "");
 
                         }
                         else
@@ -807,6 +808,10 @@ namespace wcfhumanity
                     {
                         throw new Exception("SessionId Is Invalid.");
                     }
+                }
+                else
+                {
+                    throw new Exception("No Records Found.");
                 }
             }
 
@@ -823,7 +828,7 @@ namespace wcfhumanity
 
             }
 
-            return json.Replace("u0026", "&");
+            return json.Replace(@"\u0026", "&");
         }
     }
 }

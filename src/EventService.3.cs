@@ -81,8 +81,6 @@ namespace wcfhumanity
                             objRetrunStatus.Add(objstatusdetails);
 
                             json = ser.Serialize(objRetrunStatus);
-                            //remove any slash
-                            json = json.Replace("\\", "");
                         }
                         else
                         {
@@ -93,6 +91,10 @@ namespace wcfhumanity
                     {
                         throw (new Exception("SessionId Is Invalid."));
                     }
+                }
+                else
+                {
+                    throw (new Exception("No Records Found."));
                 }
             }
             catch (Exception ex)
@@ -105,7 +107,7 @@ namespace wcfhumanity
                 json = ser.Serialize(objListModuleData);
             }
 
-            string result1 = json.Replace("u0026", "&");
+            string result1 = json.Replace(@"\u0026", "&");
             return result1;
         }
 
@@ -176,8 +178,6 @@ namespace wcfhumanity
                             objRetrunStatus.Add(objstatusdetails);
 
                             json = ser.Serialize(objRetrunStatus);
-                            //remove any slash
-                            json = json.Replace("\\", "");
                         }
                         else
                         {
@@ -200,7 +200,7 @@ namespace wcfhumanity
                 json = ser.Serialize(objListModuleData);
             }
 
-            string result1 = json.Replace("u0026", "&");
+            string result1 = json.Replace(@"\u0026", "&");
             return result1;
         }
 
@@ -261,8 +261,6 @@ namespace wcfhumanity
                     objRetrunStatus.Add(objstatusdetails);
 
                     json = ser.Serialize(objRetrunStatus);
-                    //remove any slash
-                    json = json.Replace("\\", "");
                 }
                 else
                 {
@@ -278,7 +276,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace("u0026", "&");
+            string result1 = json.Replace(@"\u0026", "&");
             return result1;
         }
 
@@ -348,8 +346,6 @@ namespace wcfhumanity
                         objRetrunStatus.Add(objstatusdetails);
 
                         json = ser.Serialize(objRetrunStatus);
-                        //remove any slash
-                        json = json.Replace("\\", "");
                     }
                     else
                     {
@@ -370,7 +366,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace("u0026", "&");
+            string result1 = json.Replace(@"\u0026", "&");
             return result1;
         }
 
@@ -443,8 +439,6 @@ namespace wcfhumanity
                         objRetrunStatus.Add(objstatusdetails);
 
                         json = ser.Serialize(objRetrunStatus);
-                        //remove any slash
-                        json = json.Replace("\\", "");
                     }
                     else
                     {
@@ -465,7 +459,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace("u0026", "&");
+            string result1 = json.Replace(@"\u0026", "&");
             return result1;
         }
         public string GetProfileInfo(string requestData)
@@ -508,6 +502,7 @@ namespace wcfhumanity
                         DataTable dt = dsDt.Tables[0];
                         if (dt.Rows.Count > 0)
                         {
+                            if (Convert.ToString(dt.Rows[0]["LoginId"]) != strUsername) throw (new Exception("SessionId Is Invalid."));
                             if (dt.Columns.Contains("LoginId"))
                             {
                                 DataSet dsProfile = SqlHelper.ExecuteDataset(connString, "Get_User_Info_By_registrationId", Convert.ToUInt64(dt.Rows[0].ItemArray[1]));
@@ -598,8 +593,6 @@ namespace wcfhumanity
                             objRetrunStatus.Add(objstatusdetails);
 
                             json = ser.Serialize(objRetrunStatus);
-                            //remove any slash
-                            json = json.Replace("\\", "");
                         }
                         else
                         {
@@ -614,6 +607,7 @@ namespace wcfhumanity
             }
             catch (Exception ex)
             {
+                objListModuleData.Clear();
                 objModuleData = new Dictionary<string, object>();
                 objModuleData.Add("Status", "error");
                 objModuleData.Add("StatusMsg", ex.Message.ToString());
@@ -621,7 +615,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace("u0026", "&");
+            string result1 = json.Replace(@"\u0026", "&");
             return result1;
         }
     }

@@ -105,6 +105,7 @@ namespace wcfhumanity
 
                     if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                     {
+                        if (Convert.ToString(gift2humanity.SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_RegistartionId", new object[] { RegistartionId })) != LoginId) { throw new Exception("SessionId Is Invalid."); }
                         string strWareHouseImage = "";
 
                         //If Profile Image Is Not Empty Then Save To The Folder
@@ -309,7 +310,6 @@ namespace wcfhumanity
 
 
                             returnData = serializer.Serialize(rowsList1);
-                            returnData = returnData.Replace("\\", "");
                         }
                         else
                         { throw new Exception("No Records Found."); }
@@ -317,6 +317,8 @@ namespace wcfhumanity
                     else
                     { throw new Exception("SessionId Is Invalid."); }
                 }
+                else
+                { throw new Exception("No Records Found."); }
             }
             catch (Exception ex)
             {
@@ -328,7 +330,7 @@ namespace wcfhumanity
 
                 returnData = serializer.Serialize(rowsList);
             }
-            return returnData.Replace(@"u0026", @"&");
+            return returnData.Replace(@"\u0026", @"&");
         }
         #endregion
 
@@ -407,7 +409,6 @@ namespace wcfhumanity
 
 
                         returnData = serializer.Serialize(rowsList1);
-                        returnData = returnData.Replace("\\", "");
                     }
                     else
                     { throw new Exception("No Records Found."); }
@@ -426,7 +427,7 @@ namespace wcfhumanity
 
                 returnData = serializer.Serialize(rowsList);
             }
-            return returnData.Replace(@"u0026", @"&");
+            return returnData.Replace(@"\u0026", @"&");
         }
         #endregion
 
@@ -464,8 +465,7 @@ namespace wcfhumanity
                 if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                 {
                     long LoginIdd = Convert.ToInt64(gift2humanity.SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_MobileNo", new object[] { MobileNo }));
-
-                    gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_User_FamilyDetails_delete_By_Login", new object[] { LoginIdd });
+                    if (Convert.ToString(LoginIdd) != LoginId) { throw new Exception("SessionId Is Invalid."); }
 
                     
 
@@ -478,6 +478,8 @@ namespace wcfhumanity
                         if (!dtPost1.Columns.Contains("MemName")) { throw new Exception("Family Member Name is Missing"); }
                         if (!dtPost1.Columns.Contains("MemRelation")) { throw new Exception("Family Member Relationship is Missing"); }
                         #endregion
+
+                        gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_User_FamilyDetails_delete_By_Login", new object[] { LoginIdd });
 
                         foreach (DataRow r in dtPost1.Rows)
                         {
@@ -578,6 +580,7 @@ namespace wcfhumanity
 
                             returnData = serializer.Serialize(rowsList);
                         }
+                        else { throw new Exception("Event Image Not Uploaded."); }
                         #endregion
                     }
                     else
@@ -631,7 +634,7 @@ namespace wcfhumanity
                     if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                     {
 
-                        gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_Event_Image_Delete", new object[] { EventImageId });
+                        if (gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_Event_Image_Delete", new object[] { EventImageId, Convert.ToInt64(LoginId) }) <= 0) { throw new Exception("Event Image Not Delete."); }
 
                         row = new Dictionary<string, object>();
                         row.Add("Status", "Success");
@@ -729,7 +732,6 @@ namespace wcfhumanity
 
 
                         returnData = serializer.Serialize(rowsList1);
-                        returnData = returnData.Replace("\\", "");
                     }
                     else
                     { throw new Exception("No Records Found."); }
@@ -802,7 +804,6 @@ namespace wcfhumanity
 
 
                     returnData = serializer.Serialize(rowsList1);
-                    returnData = returnData.Replace("\\", "");
                 }
                 else
                 { throw new Exception("No Records Found."); }
@@ -852,7 +853,7 @@ namespace wcfhumanity
                 returnData = serializer.Serialize(rowsList);
 
             }
-            return returnData.Replace(@"u0026", @"&");
+            return returnData.Replace(@"\u0026", @"&");
         }
     }
 }

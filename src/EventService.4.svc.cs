@@ -45,6 +45,7 @@ namespace wcfhumanity
 
                 if (sessionId.ToString() == Helper.Generate_N_Validate_Session(userId))
                 {
+                    if (Convert.ToString(SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_MobileNo", MobileNo)) != userId) throw new Exception("SessionId Is Invalid.");
                     DataSet dsResult = SqlHelper.ExecuteDataset(connString, "SP_User_Policy_Get", MobileNo);
 
 
@@ -136,7 +137,6 @@ namespace wcfhumanity
                         responseList.Add(responseData);
 
                         Result = serializer.Serialize(responseList);
-                        Result = Result.Replace("\\", "");
 
                     }
                     else
@@ -163,7 +163,7 @@ namespace wcfhumanity
                 Result = serializer.Serialize(TableRows);
             }
 
-            return Result.Replace("u0026", "&"); ;
+            return Result.Replace(@"\u0026", "&"); ;
         }
 
         #endregion
@@ -225,6 +225,7 @@ namespace wcfhumanity
 
                     if (sessionId.ToString() == Helper.Generate_N_Validate_Session(userId))
                     {
+                        if (Convert.ToString(SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_MobileNo", MobileNo)) != userId) throw new Exception("SessionId Is Invalid.");
 
                         SqlHelper.ExecuteNonQuery(connString, "SP_User_Policy_Edit", MobileNo, ShareMobileNo, ShareEmailId, ShareOtherContactDetail, ShareMobileNoConfirm, ShareEmailIdConfirm, ShareOtherContactDetailConfirm, CreatedDateTime);
 
@@ -306,6 +307,7 @@ namespace wcfhumanity
 
                     if (sessionId.ToString() == Helper.Generate_N_Validate_Session(userId))
                     {
+                        if (Convert.ToString(SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_RegistartionId", RegistartionId)) != userId) throw new Exception("SessionId Is Invalid.");
 
                         string[] Check_keys = new string[] { "@RegistartionId", "@ServiceId" };
 
@@ -430,7 +432,6 @@ namespace wcfhumanity
                         responseList.Add(responseData);
 
                         Result = serializer.Serialize(responseList);
-                        Result = Result.Replace("\\", "");
 
                     }
                     else
@@ -457,7 +458,7 @@ namespace wcfhumanity
                 Result = serializer.Serialize(TableRows);
             }
 
-            return Result.Replace("u0026", "&");
+            return Result.Replace(@"\u0026", "&");
         }
 
         #endregion
@@ -532,7 +533,6 @@ namespace wcfhumanity
                         responseList.Add(responseData);
 
                         Result = serializer.Serialize(responseList);
-                        Result = Result.Replace("\\", "");
 
                     }
                     else
@@ -559,7 +559,7 @@ namespace wcfhumanity
                 Result = serializer.Serialize(TableRows);
             }
 
-            return Result.Replace("u0026", "&");
+            return Result.Replace(@"\u0026", "&");
         }
         #endregion
         #region Add_Blood_Request_Save
@@ -607,6 +607,7 @@ namespace wcfhumanity
 
                     if (sessionId.ToString() == Helper.Generate_N_Validate_Session(userId))
                     {
+                        if (Convert.ToString(SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_RegistartionId", RegistartionId)) != userId) throw new Exception("SessionId Is Invalid.");
 
                         string[] keys = new string[] { "@BloodRequestId", "@RegistrationId", "@ServiceId", "@Remarks" };
 
@@ -713,7 +714,6 @@ namespace wcfhumanity
                         responseList.Add(responseData);
 
                         Result = serializer.Serialize(responseList);
-                        Result = Result.Replace("\\", "");
 
                     }
                     else
@@ -740,7 +740,7 @@ namespace wcfhumanity
                 Result = serializer.Serialize(TableRows);
             }
 
-            return Result.Replace("u0026", "&");
+            return Result.Replace(@"\u0026", "&");
         }
 
         #endregion
@@ -781,6 +781,7 @@ namespace wcfhumanity
 
                     if (sessionId.ToString() == Helper.Generate_N_Validate_Session(userId))
                     {
+                        if (Convert.ToString(SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_RegistartionId", RegistartionId)) != userId) throw new Exception("SessionId Is Invalid.");
 
                         string[] keys = new string[] { "@BloodRequestId", "@RegistrationId" };
 
@@ -791,6 +792,7 @@ namespace wcfhumanity
                         paramlist = SqlHelper.Set_SQL_Parameters(keys, values);
 
                         Int64 DonorID = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "Blood_Request_Delete_By_BloodRequestId", paramlist.ToArray()));
+                        if (DonorID <= 0) throw new Exception("Blood Request Not Deleted.");
 
                         Row = new Dictionary<string, object>();
                         Row.Add("Status", "Success");

@@ -77,7 +77,6 @@ namespace wcfhumanity
                         row2.Add("Status", "success");
                         rows2.Add(row2);
                         strJSON = serializer1.Serialize(rows2);
-                        strJSON = strJSON.Replace(@"\", "");
                     }
                     else
                     {                        
@@ -97,7 +96,7 @@ namespace wcfhumanity
                 rows1.Add(row1);
                 strJSON = serializer1.Serialize(rows1);
             }
-            return strJSON.Replace(@"u0026", "&");
+            return strJSON.Replace(@"\u0026", "&");
         }
         public string GetVideoServiceWise(string requestData)
         {
@@ -166,7 +165,6 @@ namespace wcfhumanity
                         row2.Add("Status", "success");
                         rows2.Add(row2);
                         strJSON = serializer1.Serialize(rows2);
-                        strJSON = strJSON.Replace(@"\", "");
                     }
                     else
                     {
@@ -186,7 +184,7 @@ namespace wcfhumanity
                 rows1.Add(row1);
                 strJSON = serializer1.Serialize(rows1);
             }
-            return strJSON.Replace(@"u0026", "&");
+            return strJSON.Replace(@"\u0026", "&");
         }
         protected static DataSet convertJsonStringToDataSet(string jsonString)
         {

@@ -191,6 +191,14 @@ namespace wcfhumanity
                                 }
                             }
                         }
+                        else
+                        {
+                            throw new Exception("Registartion Not Successfully.");
+                        }
+                    }
+                    else
+                    {
+                        throw new Exception("Registartion Not Successfully.");
                     }
                     retVal = new Dictionary<string, object>();
                     retVal.Add("Status", "Success");
@@ -318,6 +326,13 @@ namespace wcfhumanity
                     string MobileNo = Convert.ToString(dt.Rows[0]["MobileNo"]);
                     string Password = Convert.ToString(dt.Rows[0]["Password"]).Trim();
                     byte FirstTimePasswordChanged = Convert.ToByte(dt.Rows[0]["FirstTimePasswordChanged"]);
+                    // The first password is set from the app without a login; a later one only with the session of that number's login.
+                    DataSet user_ds = SqlHelper.ExecuteDataset(connString, "SP_valid_user_check", MobileNo);
+                    if (user_ds.Tables[0].Rows.Count > 0 && Convert.ToString(user_ds.Tables[0].Rows[0]["FirstTimePasswordChanged"]) != "0"
+                        && !(dt.Columns.Contains("SessionId") && Convert.ToString(dt.Rows[0]["SessionId"]) == Helper.Generate_N_Validate_Session(Convert.ToString(user_ds.Tables[0].Rows[0]["LoginId"]))))
+                    {
+                        throw new Exception("SessionId Is Invalid.");
+                    }
                     Password = Helper.protectString(Password);
                     string[] prm_names = { "@ContactNO1", "@Password","@FirstTimePasswordChanged" };
                     object[] prm_values = { MobileNo, Password, FirstTimePasswordChanged };
@@ -401,6 +416,9 @@ namespace wcfhumanity
                         User_Password = Helper.unProtectString(User_Password);
                         if(Password == User_Password)
                         {
+                            byte[] SessionStamp = new byte[32];
+                            System.Security.Cryptography.RandomNumberGenerator.Create().GetBytes(SessionStamp);
+                            SqlHelper.ExecuteNonQuery(connString, "Login_Session_Save", LoginId, Convert.ToBase64String(SessionStamp));
                             string SessionId = Helper.Generate_N_Validate_Session(Convert.ToString(LoginId));
                             retVal = new Dictionary<string, object>();
                             retVal.Add("Status", "Success");
@@ -696,18 +714,18 @@ namespace wcfhumanity
                             string HandlerName = Convert.ToString(dtevent.Rows[0]["HandlerName"]);
                             string HandlerAddress = Convert.ToString(dtevent.Rows[0]["HandlerAddress"]);
                             string HandlerMobile1 = Convert.ToString(dtevent.Rows[0]["HandlerMobile1"]);
-                            string HandlerMobile2 = Convert.ToString(dtevent.Rows[0]["HandlerMobile2"]);
+                            string HandlerMobile2 = dtevent.Columns.Contains("HandlerMobile2") ? Convert.ToString(dtevent.Rows[0]["HandlerMobile2"]) : "";
                             string HandlerEmail1 = Convert.ToString(dtevent.Rows[0]["HandlerEmail1"]);
-                            string HandlerEmail2 = Convert.ToString(dtevent.Rows[0]["HandlerEmail2"]);
+                            string HandlerEmail2 = dtevent.Columns.Contains("HandlerEmail2") ? Convert.ToString(dtevent.Rows[0]["HandlerEmail2"]) : "";
                             string EventType = Convert.ToString(dtevent.Rows[0]["EventType"]);
                             int NoOfMembers = Convert.ToInt32(dtevent.Rows[0]["NoOfMembers"]);
                             string EventCelebrateOrgName = Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgName"]);
                             string EventCelebrateOrgAddress = Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgAddress"]);
                             string EventCelebrateOrgMobile1 = 
                             Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgMobile1"]);
-                            string EventCelebrateOrgMobile2 = Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgMobile2"]);
+                            string EventCelebrateOrgMobile2 = dtevent.Columns.Contains("EventCelebrateOrgMobile2") ? Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgMobile2"]) : "";
                             string EventCelebrateOrgEmail1 = Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgEmail1"]);
-                            string EventCelebrateOrgEmail2 = Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgEmail2"]);
+                            string EventCelebrateOrgEmail2 = dtevent.Columns.Contains("EventCelebrateOrgEmail2") ? Convert.ToString(dtevent.Rows[0]["EventCelebrateOrgEmail2"]) : "";
                             string EventDetails = Convert.ToString(dtevent.Rows[0]["EventDetails"]);
 
                             //---------- END BLOCK FOR READING PARAMETERS VALUE
@@ -752,6 +770,10 @@ namespace wcfhumanity
                         retVal.Add("StatusMsg", "Success");
                         mainRowsArray.Add(retVal);
                         finalResult = jsonSerializer.Serialize(mainRowsArray);
+                    }
+                    else
+                    {
+                        throw new Exception("IndividualEvent_outside Not Created.");
                     }
                 }
                 else

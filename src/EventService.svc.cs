@@ -84,7 +84,6 @@ namespace wcfhumanity
 
                     mainResponse.Add(mainResObj);
                     jsonResult = Jserializer.Serialize(mainResponse);
-                    jsonResult = jsonResult.Replace("\\", "");
                 }
                 else
                 {
@@ -100,7 +99,7 @@ namespace wcfhumanity
                 listErrObj.Add(resultErrObj);
                 jsonResult = Jserializer.Serialize(listErrObj);
             }
-            return (jsonResult.Replace(@"u0026", "&"));
+            return (jsonResult.Replace(@"\u0026", "&"));
         }
         public String GetAllServiceicon(String requestData)
         {
@@ -192,7 +191,6 @@ namespace wcfhumanity
 
                             mainResponse.Add(mainResObj);
                             jsonResult = Jserializer.Serialize(mainResponse);
-                            jsonResult = jsonResult.Replace("\\", "");
                         }
                         else
                         {
@@ -205,6 +203,10 @@ namespace wcfhumanity
                         throw new Exception("SessionId Is Invalid.");
                     }
                 }
+                else
+                {
+                    throw new Exception("No Records Found.");
+                }
             }
             catch (Exception ex)
             {
@@ -214,7 +216,7 @@ namespace wcfhumanity
                 listErrObj.Add(resultErrObj);
                 jsonResult = Jserializer.Serialize(listErrObj);
             }
-            return (jsonResult.Replace(@"u0026", "&"));
+            return (jsonResult.Replace(@"\u0026", "&"));
         }
         public String AddService(String requestData)
         {
@@ -556,7 +558,6 @@ namespace wcfhumanity
 
                         mainResponse.Add(mainResObj);
                         jsonResult = Jserializer.Serialize(mainResponse);
-                        jsonResult = jsonResult.Replace("\\", "");
                     }
                     else
                     {
@@ -579,7 +580,7 @@ namespace wcfhumanity
                 listErrObj.Add(resultErrObj);
                 jsonResult = Jserializer.Serialize(listErrObj);
             }
-            return (jsonResult.Replace(@"u0026", "&"));
+            return (jsonResult.Replace(@"\u0026", "&"));
         }
         public String Add_Individual_Save(String requestData)
         {
@@ -679,6 +680,12 @@ namespace wcfhumanity
                         List<SqlParameter> mySqlParameter_login = new List<SqlParameter>();
                         mySqlParameter_login = SqlHelper.Set_SQL_Parameters(myParameter_login, myValue_login);
                         Int64 LoginId = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save", (LoginId_Out), (RegistartionId1), (ContactNO1),(Password), (0)));
+                        if (LoginId <= 0)
+                            throw new Exception("Registartion Not Successfully.");
+                    }
+                    else
+                    {
+                        throw new Exception("Registartion Not Successfully.");
                     }
 
                     resultErrObj = new Dictionary<String, Object>();

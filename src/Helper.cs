@@ -36,8 +36,11 @@ namespace wcfhumanity
         {
 
             var AuthSalt = ConfigurationManager.AppSettings["AuthSalt"];
-
-            return Generate_HASH512(LoginId + "|" + AuthSalt);
+            // User_login draws a new stamp for the login, which lapses: the token holds for that one session only.
+            string SessionStamp = Convert.ToString(gift2humanity.SqlHelper.ExecuteScalar(ConfigurationManager.ConnectionStrings["connString"].ConnectionString, "Login_Session_Get", LoginId));
+            if (SessionStamp == "")
+                return null;
+            return Generate_HASH512(LoginId + "|" + SessionStamp + "|" + AuthSalt);
         }
 
         public static string protectString(string value2Protect)

@@ -51,6 +51,14 @@ namespace EventService.Tests
             Assert.Equal("Success", login.GetProperty("Status").GetString());
             Assert.Equal(128, login.GetProperty("SessionId").GetString().Length);
             Error("Please Check Your Password.", "User_login", new { MobileNo = mobile, Password = "other" });
+
+            // A later password takes the session of the number's login; each login starts a new session and ends the old one.
+            Error("SessionId Is Invalid.", "Change_Password", new { MobileNo = mobile, Password = "taken", FirstTimePasswordChanged = "1" });
+            var again = First("User_login", new { MobileNo = mobile, Password = "pass word" });
+            Assert.NotEqual(login.GetProperty("SessionId").GetString(), again.GetProperty("SessionId").GetString());
+            Error("SessionId Is Invalid.", "Change_Password", new { MobileNo = mobile, Password = "taken", FirstTimePasswordChanged = "1", SessionId = login.GetProperty("SessionId").GetString() });
+            Success("Change_Password", new { MobileNo = mobile, Password = "new one", FirstTimePasswordChanged = "1", SessionId = again.GetProperty("SessionId").GetString() });
+            Assert.Equal("Success", First("User_login", new { MobileNo = mobile, Password = "new one" }).GetProperty("Status").GetString());
         }
 
         [Fact]
@@ -81,6 +89,7 @@ namespace EventService.Tests
         {
             var user = NewUser();
             Error("SessionId Is Invalid.", "GetProfileInfo", new { user.LoginId, SessionId = "x", user.MobileNo });
+            Error("SessionId Is Invalid.", "GetProfileInfo", new { user.LoginId, user.SessionId, NewUser().MobileNo });
         }
 
         [Fact]
@@ -88,9 +97,10 @@ namespace EventService.Tests
         {
             var user = NewUser();
             long registration = user.RegistartionId, other = NewService(Unique("New service "));
-            var request = new
+            var someone = NewUser();
+            object Request(long registrationId) => new
             {
-                RegistartionId = registration.ToString(), OrgName = "Helping Hands Trust", OrgAddress1 = "1 Main Road", OrgAddress2 = "",
+                RegistartionId = registrationId.ToString(), OrgName = "Helping Hands Trust", OrgAddress1 = "1 Main Road", OrgAddress2 = "",
                 OrgEstDate = "01/01/2000", ContactPersonName = "Ravi Patel", Address1 = "12 Park Street", Address2 = "", State = "Gujarat",
                 City = "Vadodara", Pincode = "390001", EmailId1 = "ravi@example.org", EmailId2 = "", ContactNO1 = user.MobileNo,
                 ContactNO2 = "", DateOfBirth = "01/01/1980", Qualification = "BA", Gender = "M", Age = "45", ServiceTypeId = "2",
@@ -99,7 +109,9 @@ namespace EventService.Tests
                 EmergencyPersonAddress = "Lake View", EmergencyContactNo = "9000000002", EmergencyPersonRelationship = "Brother",
                 Services = new[] { new { ServiceID = other.ToString() } }
             };
-            Success("UpdateProfileInfo", request);
+            Error("SessionId Is Invalid.", "UpdateProfileInfo", Request(someone.RegistartionId));
+            Assert.Equal("Surat", Rows("GetProfileInfo", new { someone.LoginId, someone.SessionId, someone.MobileNo })[0].GetProperty("City").GetString());
+            Success("UpdateProfileInfo", Request(registration));
 
             var profile = First("GetProfileInfo", new { user.LoginId, user.SessionId, user.MobileNo });
             var row = profile.GetProperty("responseData")[0];
@@ -125,6 +137,9 @@ namespace EventService.Tests
                 user.LoginId, user.SessionId, user.MobileNo,
                 Family = new[] { new { MemName = "Meena", MemRelation = "Mother" }, new { MemName = "Raj", MemRelation = "Son" } }
             });
+            var other = NewUser();
+            Error("SessionId Is Invalid.", "AddUserFamilyDetails", new { other.LoginId, other.SessionId, user.MobileNo, Family = new[] { new { MemName = "X", MemRelation = "Y" } } });
+            Error("Cannot find table 1.", "AddUserFamilyDetails", new { user.LoginId, user.SessionId, user.MobileNo });
             var family = First("GetProfileInfo", new { user.LoginId, user.SessionId, user.MobileNo }).GetProperty("FamilyDetails");
             Assert.Equal(new[] { "Meena:Mother", "Raj:Son" },
                 family.EnumerateArray().Select(f => f.GetProperty("FamilyMemName").GetString() + ":" + f.GetProperty("Relationship").GetString()));
@@ -167,6 +182,15 @@ namespace EventService.Tests
             Assert.True(policy.GetProperty("ShareOtherContactDetail").GetBoolean());
             Assert.True(policy.GetProperty("ShareMobileNoConfirm").GetBoolean());
             Assert.False(policy.GetProperty("ShareOtherContactDetailConfirm").GetBoolean());
+
+            var other = NewUser();
+            Error("SessionId Is Invalid.", "EditUserPolicySetting", new
+            {
+                user.MobileNo, ShareMobileNo = "false", ShareEmailId = "true", ShareOtherContactDetail = "false",
+                ShareMobileNoConfirm = "false", ShareEmailIdConfirm = "true", ShareOtherContactDetailConfirm = "true", other.LoginId, other.SessionId
+            });
+            Error("SessionId Is Invalid.", "GetUserPolicySetting", new { other.LoginId, other.SessionId, user.MobileNo });
+            Assert.True(Rows("GetUserPolicySetting", new { user.LoginId, user.SessionId, user.MobileNo }).Single().GetProperty("ShareMobileNo").GetBoolean());
         }
     }
 }

@@ -48,10 +48,13 @@ namespace EventService.Tests
             Success("Add_Donor_Save", new { RegistartionId = first.RegistartionId.ToString(), ServiceId = service.ToString(), Weight = "70.5", BloodGroup = "B+", first.LoginId, first.SessionId });
             Success("Add_Donor_Save", new { RegistartionId = second.RegistartionId.ToString(), ServiceId = service.ToString(), Weight = "60", BloodGroup = "O-", second.LoginId, second.SessionId });
             Error("Donor Already Registered.", "Add_Donor_Save", new { RegistartionId = first.RegistartionId.ToString(), ServiceId = service.ToString(), Weight = "70", BloodGroup = "B+", first.LoginId, first.SessionId });
+            Error("SessionId Is Invalid.", "Add_Donor_Save", new { RegistartionId = NewUser().RegistartionId.ToString(), ServiceId = service.ToString(), Weight = "70", BloodGroup = "B+", first.LoginId, first.SessionId });
+            Sql("UPDATE Registration SET City = @c WHERE RegistartionId = @r", ("@c", "St. John's \"Wood\""), ("@r", first.RegistartionId));
 
             var donors = Rows("Total_Donor_By_ServiceId", new { first.LoginId, first.SessionId, ServiceId = service.ToString() });
             Assert.Equal(new[] { first.MobileNo + " B+", second.MobileNo + " O-" }, donors.Select(d => d.GetProperty("ContactNO1").GetString() + " " + d.GetProperty("BloodGroup").GetString()));
             Assert.Equal("70.50", donors[0].GetProperty("Weight").GetString());
+            Assert.Equal("St. John's \"Wood\"", donors[0].GetProperty("City").GetString());
         }
 
         [Fact]
@@ -61,9 +64,10 @@ namespace EventService.Tests
             var user = NewUser(service);
             string registration = user.RegistartionId.ToString();
             Success("Add_Donor_Save", new { RegistartionId = registration, ServiceId = service.ToString(), Weight = "80", BloodGroup = "AB+", user.LoginId, user.SessionId });
+            Sql("UPDATE Registration SET ContactPersonName = @n WHERE RegistartionId = @r", ("@n", "Ravi \"R\" D'Souza"), ("@r", user.RegistartionId));
             var donor = Rows("Get_Donor_Details", new { user.LoginId, user.SessionId, ServiceId = service.ToString(), RegistartionId = registration }).Single();
             Assert.Equal(registration, donor.GetProperty("RegistartionId").GetString());
-            Assert.Equal("Ravi Patel", donor.GetProperty("ContactPersonName").GetString());
+            Assert.Equal("Ravi \"R\" D'Souza", donor.GetProperty("ContactPersonName").GetString());
             Assert.Equal("AB+", donor.GetProperty("BloodGroup").GetString());
         }
 
@@ -81,13 +85,17 @@ namespace EventService.Tests
             var first = NewUser(service);
             var second = NewUser(service);
             string r1 = first.RegistartionId.ToString(), r2 = second.RegistartionId.ToString();
-            Success("Add_Blood_Request_Save", new { BloodRequestId = "0", RegistartionId = r1, ServiceId = service.ToString(), Remarks = "Two units", first.LoginId, first.SessionId });
+            Success("Add_Blood_Request_Save", new { BloodRequestId = "0", RegistartionId = r1, ServiceId = service.ToString(), Remarks = "Two \"O+\" units,\nurgent", first.LoginId, first.SessionId });
             Success("Add_Blood_Request_Save", new { BloodRequestId = "0", RegistartionId = r2, ServiceId = service.ToString(), Remarks = "Urgent", second.LoginId, second.SessionId });
 
             var requests = Rows("Total_Blood_Request_ServiceId", new { first.LoginId, first.SessionId, ServiceId = service.ToString() });
-            Assert.Equal(new[] { r1 + " Two units", r2 + " Urgent" }, requests.Select(r => r.GetProperty("RegistrationId").GetString() + " " + r.GetProperty("Remarks").GetString()));
+            Error("SessionId Is Invalid.", "Add_Blood_Request_Save", new { BloodRequestId = "0", RegistartionId = r2, ServiceId = service.ToString(), Remarks = "Not theirs", first.LoginId, first.SessionId });
+            Assert.Equal(new[] { r1 + " Two \"O+\" units,\nurgent", r2 + " Urgent" }, requests.Select(r => r.GetProperty("RegistrationId").GetString() + " " + r.GetProperty("Remarks").GetString()));
 
             string id = requests[0].GetProperty("BloodRequestId").GetString();
+            Error("SessionId Is Invalid.", "Delete_Blood_Request", new { BloodRequestId = id, RegistartionId = r1, second.LoginId, second.SessionId });
+            Error("Blood Request Not Deleted.", "Delete_Blood_Request", new { BloodRequestId = id, RegistartionId = r2, second.LoginId, second.SessionId });
+            Assert.Equal(2, Rows("Total_Blood_Request_ServiceId", new { first.LoginId, first.SessionId, ServiceId = service.ToString() }).Length);
             Success("Delete_Blood_Request", new { BloodRequestId = id, RegistartionId = r1, first.LoginId, first.SessionId });
             requests = Rows("Total_Blood_Request_ServiceId", new { first.LoginId, first.SessionId, ServiceId = service.ToString() });
             Assert.Equal(new[] { r2 }, requests.Select(r => r.GetProperty("RegistrationId").GetString()));

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Xunit;
 using static EventService.Tests.Api;
 
@@ -27,7 +28,7 @@ namespace EventService.Tests
         // Adds an event of the user with addevent_inside and returns its id.
         static long AddEvent(User user, string title, string date, long[] services, params string[] beneficials)
         {
-            Success("addevent_inside", new { user.MobileNo, Event = new[] { Event(title, date) }, Services = Services(services), Beneficials = Names(beneficials) });
+            Success("addevent_inside", new { user.MobileNo, user.LoginId, user.SessionId, Event = new[] { Event(title, date) }, Services = Services(services), Beneficials = Names(beneficials) });
             return Rows("GetAllEvent", "{}").Single(e => e.GetProperty("EventTitle").GetString() == title).GetProperty("EventId").GetInt64();
         }
 
@@ -40,14 +41,53 @@ namespace EventService.Tests
         {
             long s1 = NewService(Unique("Health ")), s2 = NewService(Unique("Food "));
             var user = NewUser(s1);
-            long id = AddEvent(user, Unique("Health camp "), Future, new[] { s1, s2 }, "Orphanage", "School");
+            string title = Unique("Health \"camp\" & Asha's <clinic> ");
+            long id = AddEvent(user, title, Future, new[] { s1, s2 }, "Orphanage", "School");
             var answer = ById(user, id);
             var ev = answer.GetProperty("responseData")[0];
+            Assert.Equal(title, ev.GetProperty("EventTitle").GetString());
+            Assert.Equal("9811111111", ev.GetProperty("HandlerMobile1").GetString());
             Assert.Equal(Future, ev.GetProperty("EventDate").GetString());
             Assert.Equal("Lions Club", ev.GetProperty("EventCelebrateOrgName").GetString());
             Assert.Equal(25, ev.GetProperty("NoOfMembers").GetInt32());
             Assert.Equal(new[] { s1, s2 }, answer.GetProperty("ServiceDetails").EnumerateArray().Select(s => s.GetProperty("ServiceID").GetInt64()));
             Assert.Equal(new[] { "Orphanage", "School" }, answer.GetProperty("BeneficialDetails").EnumerateArray().Select(b => b.GetProperty("BeneficialName").GetString()));
+        }
+
+        [Fact]
+        public void addevent_inside_takes_only_the_sessions_own_number_and_events()
+        {
+            var user = NewUser();
+            var other = NewUser();
+            long theirs = AddEvent(other, Unique("Theirs "), Future, new long[] { 1 }, "x");
+            object Request(string mobile, long eventId) => new { MobileNo = mobile, user.LoginId, user.SessionId, Event = new[] { Event("Taken", Future, eventId) }, Services = Services(1), Beneficials = Names("x") };
+            Error("LoginId Is Missing", "addevent_inside", new { other.MobileNo, Event = new[] { Event("No login", Future) }, Services = Services(1), Beneficials = Names("x") });
+            Error("SessionId Is Invalid.", "addevent_inside", Request(other.MobileNo, 0));
+            Error("Event Not Created.", "addevent_inside", Request(user.MobileNo, theirs));
+            Error("User Id Not Found..", "addevent_inside", Request(NewMobile(), 0));
+            Assert.Equal(new[] { theirs }, Ids(Rows("GetUserEvent", new { other.LoginId, other.SessionId, other.MobileNo })));
+            Assert.Empty(Rows("GetAllEvent", "{}").Where(e => e.GetProperty("EventTitle").GetString() == "Taken"));
+        }
+
+        [Fact]
+        public void GetEventById_shows_phones_and_emails_to_others_only_as_the_owners_policy_shares()
+        {
+            var owner = NewUser();
+            var other = NewUser();
+            long id = AddEvent(owner, Unique("Contacts "), Future, new long[] { 1 }, "x");
+            var ev = ById(other, id).GetProperty("responseData")[0];
+            Assert.Equal("", ev.GetProperty("HandlerMobile1").GetString());
+            Assert.Equal("", ev.GetProperty("EventCelebrateOrgEmail1").GetString());
+            Assert.Equal("Nisha", ev.GetProperty("HandlerName").GetString());
+            Success("AddUserPolicy", new { owner.LoginId });
+            Success("EditUserPolicySetting", new
+            {
+                owner.MobileNo, ShareMobileNo = "true", ShareEmailId = "false", ShareOtherContactDetail = "false",
+                ShareMobileNoConfirm = "true", ShareEmailIdConfirm = "false", ShareOtherContactDetailConfirm = "false", owner.LoginId, owner.SessionId
+            });
+            ev = ById(other, id).GetProperty("responseData")[0];
+            Assert.Equal("9811111111", ev.GetProperty("HandlerMobile1").GetString());
+            Assert.Equal("", ev.GetProperty("HandlerEmail1").GetString());
         }
 
         [Fact]
@@ -77,6 +117,15 @@ namespace EventService.Tests
             Success("addeventind_outside", request);
             Assert.Equal("0", First("check_valid_user", new { MobileNo = mobile }).GetProperty("FirstTimePasswordChanged").GetString());
             Assert.Contains(Rows("GetAllEvent", "{}"), e => e.GetProperty("EventTitle").GetString() == title && e.GetProperty("EventDate").GetString() == Past);
+
+            // The second mobile and email of the event are optional.
+            var ev = JsonSerializer.SerializeToNode(Event(title + " 2", Past)).AsObject();
+            foreach (string field in new[] { "HandlerMobile2", "HandlerEmail2", "EventCelebrateOrgMobile2", "EventCelebrateOrgEmail2" }) ev.Remove(field);
+            var second = JsonSerializer.SerializeToNode(request);
+            second["ContactNO1"] = NewMobile();
+            second["Event"] = new JsonArray(ev);
+            Success("addeventind_outside", second.ToJsonString());
+            Assert.Contains(Rows("GetAllEvent", "{}"), e => e.GetProperty("EventTitle").GetString() == title + " 2");
         }
 
         [Fact]
@@ -84,7 +133,7 @@ namespace EventService.Tests
         {
             var user = NewUser();
             Error("String was not recognized as a valid DateTime.", "addevent_inside",
-                new { user.MobileNo, Event = new[] { Event("Bad date", "2030-12-25") }, Services = Services(1), Beneficials = Names("x") });
+                new { user.MobileNo, user.LoginId, user.SessionId, Event = new[] { Event("Bad date", "2030-12-25") }, Services = Services(1), Beneficials = Names("x") });
         }
 
         [Fact]
@@ -106,6 +155,20 @@ namespace EventService.Tests
         }
 
         [Fact]
+        public void EditUserEvent_leaves_other_logins_and_their_events_alone()
+        {
+            var user = NewUser();
+            var other = NewUser();
+            long theirs = AddEvent(other, Unique("Not mine "), Future, new long[] { 1 }, "x");
+            object Request(string mobile, long eventId) => new { MobileNo = mobile, user.LoginId, user.SessionId, Event = new[] { Event("Hijacked", Past, eventId) }, Services = Services(1), Beneficials = Names("y") };
+            Error("SessionId Is Invalid.", "EditUserEvent", Request(other.MobileNo, 0));
+            Error("Event Not Updated.", "EditUserEvent", Request(user.MobileNo, theirs));
+            Error("User Id Not Found..", "EditUserEvent", Request(NewMobile(), 0));
+            Assert.Equal(new[] { theirs }, Ids(Rows("GetUserEvent", new { other.LoginId, other.SessionId, other.MobileNo })));
+            Assert.StartsWith("Not mine ", ById(other, theirs).GetProperty("responseData")[0].GetProperty("EventTitle").GetString());
+        }
+
+        [Fact]
         public void DeleteUserEvent_removes_the_event()
         {
             var user = NewUser();
@@ -113,6 +176,11 @@ namespace EventService.Tests
             Assert.Equal("success", First("DeleteUserEvent", new { user.LoginId, user.SessionId, EventId = id.ToString() }).GetProperty("Status").GetString());
             Error("No Records Found.", "GetEventById", new { user.LoginId, user.SessionId, EventId = id.ToString() });
             Error("No Records Found.", "DeleteUserEvent", new { user.LoginId, user.SessionId, EventId = id.ToString() });
+
+            var other = NewUser();
+            long theirs = AddEvent(other, Unique("Kept "), Future, new long[] { 1 }, "x");
+            Error("No Records Found.", "DeleteUserEvent", new { user.LoginId, user.SessionId, EventId = theirs.ToString() });
+            Assert.Equal(theirs, ById(other, theirs).GetProperty("responseData")[0].GetProperty("EventId").GetInt64());
         }
 
         [Fact]
@@ -149,7 +217,7 @@ namespace EventService.Tests
         {
             var user = NewUser();
             var other = NewUser();
-            long mine = AddEvent(user, Unique("Mine "), Future, new long[] { 1 }, "x");
+            long mine = AddEvent(user, Unique("Mine \"own\" "), Future, new long[] { 1 }, "x");
             AddEvent(other, Unique("Theirs "), Future, new long[] { 1 }, "x");
             Assert.Equal(new[] { mine }, Ids(Rows("GetUserEvent", new { user.LoginId, user.SessionId, user.MobileNo })));
         }
@@ -158,7 +226,7 @@ namespace EventService.Tests
         public void GetPastEvent_and_GetUpCommingEvent_split_events_by_date()
         {
             var user = NewUser();
-            long past = AddEvent(user, Unique("Past "), Past, new long[] { 1 }, "x");
+            long past = AddEvent(user, Unique("Past \"camp\" "), Past, new long[] { 1 }, "x");
             long future = AddEvent(user, Unique("Future "), Future, new long[] { 1 }, "x");
             var pastIds = Ids(Rows("GetPastEvent", new { user.LoginId, user.SessionId }));
             var futureIds = Ids(Rows("GetUpCommingEvent", new { user.LoginId, user.SessionId }));
@@ -186,9 +254,9 @@ namespace EventService.Tests
         public void GetAllBeneficial_lists_the_beneficiaries_of_every_event()
         {
             var user = NewUser();
-            long id = AddEvent(user, Unique("Giving "), Future, new long[] { 1 }, "Shelter", "Clinic");
+            long id = AddEvent(user, Unique("Giving "), Future, new long[] { 1 }, "St. Mary's \"Shelter\"", "Clinic");
             var names = Rows("GetAllBeneficial", "{}").Where(b => b.GetProperty("EventId").GetString() == id.ToString()).Select(b => b.GetProperty("BeneficialName").GetString());
-            Assert.Equal(new[] { "Shelter", "Clinic" }, names);
+            Assert.Equal(new[] { "St. Mary's \"Shelter\"", "Clinic" }, names);
         }
 
         [Fact]
@@ -207,6 +275,8 @@ namespace EventService.Tests
             long imageId = image.GetProperty("EventImageId").GetInt64();
             Assert.Contains(Rows("EventImageAllGet", "{}"), i => i.GetProperty("EventImageId").GetInt64() == imageId);
 
+            var other = NewUser();
+            Error("Event Image Not Delete.", "EventImageDelete", new { EventImageId = imageId.ToString(), other.LoginId, other.SessionId });
             Assert.Equal("Success", First("EventImageDelete", new { EventImageId = imageId.ToString(), user.LoginId, user.SessionId }).GetProperty("Status").GetString());
             Error("No Records Found.", "EventImageGet", new { user.LoginId, user.SessionId, EventId = id.ToString() });
         }

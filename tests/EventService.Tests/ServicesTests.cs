@@ -9,7 +9,7 @@ namespace EventService.Tests
         [Fact]
         public void AddService_is_listed_by_GetAllService_and_GetAllServiceicon()
         {
-            string name = Unique("Blood camp ");
+            string name = Unique("Blood \"camp\" ");
             long id = NewService(name);
             var user = NewUser();
             var row = Rows("GetAllServiceicon", new { user.LoginId, user.SessionId }).Single(r => r.GetProperty("ServiceID").GetInt64() == id);
@@ -21,7 +21,7 @@ namespace EventService.Tests
         public void UpdateService_changes_the_names()
         {
             long id = NewService(Unique("Food "));
-            string name = Unique("Food & water ");
+            string name = Unique("Food & \"clean\" water's ");
             Success("UpdateService", new { ServiceID = id.ToString(), ServiceName = name, ServiceNameGuj = "ખોરાક" });
             var row = Rows("GetAllService", "{}").Single(r => r.GetProperty("ServiceId").GetInt64() == id);
             Assert.Equal(name, row.GetProperty("ServiceName").GetString());
