@@ -516,12 +516,13 @@ END //
 
 CREATE PROCEDURE SP_Share_EventDetails(IN p_EventId BIGINT, IN p_MobileNo VARCHAR(20))
 BEGIN
+  -- The share flags of the number's login count for its own event only: another's event is shared without contacts.
   SELECT e.EventId, e.EventTitle, e.EventAddress, e.OrgName, e.HandlerName, e.HandlerAddress, e.HandlerMobile1, e.HandlerEmail1,
     e.EventDate, e.EventCelebrateOrgName, e.EventCelebrateOrgAddress, e.EventCelebrateOrgMobile1, e.EventCelebrateOrgEmail1,
     sp.ShareMobileNo, sp.ShareEmailId, sp.ShareOtherContactDetail
   FROM EventMaster e
-    LEFT JOIN (SELECT p.ShareMobileNo, p.ShareEmailId, p.ShareOtherContactDetail
-               FROM UserPolicy p JOIN Login l ON l.LoginId = p.LoginId WHERE l.MobileNo = p_MobileNo LIMIT 1) sp ON 1 = 1
+    LEFT JOIN (SELECT p.LoginId, p.ShareMobileNo, p.ShareEmailId, p.ShareOtherContactDetail
+               FROM UserPolicy p JOIN Login l ON l.LoginId = p.LoginId WHERE l.MobileNo = p_MobileNo LIMIT 1) sp ON sp.LoginId = e.LoginId
   WHERE e.EventId = p_EventId;
 END //
 

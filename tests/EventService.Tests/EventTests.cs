@@ -66,7 +66,7 @@ namespace EventService.Tests
             Error("Event Not Created.", "addevent_inside", Request(user.MobileNo, theirs));
             Error("User Id Not Found..", "addevent_inside", Request(NewMobile(), 0));
             Assert.Equal(new[] { theirs }, Ids(Rows("GetUserEvent", new { other.LoginId, other.SessionId, other.MobileNo })));
-            Assert.Empty(Rows("GetAllEvent", "{}").Where(e => e.GetProperty("EventTitle").GetString() == "Taken"));
+            Assert.DoesNotContain(Rows("GetAllEvent", "{}"), e => e.GetProperty("EventTitle").GetString() == "Taken");
         }
 
         [Fact]
@@ -210,6 +210,17 @@ namespace EventService.Tests
             Assert.Contains("EventCelebrateOrgMobile1:9822222222,", text);
             Assert.DoesNotContain("HandlerEmail1", text);
             Assert.DoesNotContain("HandlerAddress", text);
+
+            var other = NewUser();
+            Success("AddUserPolicy", new { other.LoginId });
+            Success("EditUserPolicySetting", new
+            {
+                other.MobileNo, ShareMobileNo = "true", ShareEmailId = "true", ShareOtherContactDetail = "true",
+                ShareMobileNoConfirm = "true", ShareEmailIdConfirm = "true", ShareOtherContactDetailConfirm = "true", other.LoginId, other.SessionId
+            });
+            text = First("ShareEventInfo", new { other.LoginId, other.SessionId, other.MobileNo, EventId = id.ToString() }).GetProperty("responseData").GetString();
+            Assert.StartsWith("EventTitle:Shared ", text);
+            Assert.DoesNotContain("Handler", text);
         }
 
         [Fact]
