@@ -194,7 +194,7 @@ namespace wcfhumanity
                         dtPost = result.Tables.Count > 1 ? result.Tables[1] : null;
                         if (dtPost != null)
                         {
-                            long LoginIdd = Convert.ToInt64(gift2humanity.SqlHelper.ExecuteScalar(connString, "SP_Get_LoginId_By_RegistartionId", new object[] { RegistartionId }));
+                            long LoginIdd = Convert.ToInt64(LoginId);
 
                             gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_delete_Service_By_LoginId", new object[] { LoginIdd });
 
