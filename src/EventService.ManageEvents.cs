@@ -17,8 +17,8 @@ namespace wcfhumanity
         public string EditUserEvent(string requestData)
         {
             string json = "";
-            List<Dictionary<string, object>> dictGenerated = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated;
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> row;
 
             JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
             try
@@ -227,19 +227,19 @@ namespace wcfhumanity
                                     throw new Exception("Event Not Updated.");
                                 }
 
-                                dictSubGenerated = new Dictionary<string, object>();
-                                dictSubGenerated.Add("Status", "Success");
-                                dictSubGenerated.Add("StatusMsg", "Success");
-                                dictGenerated.Add(dictSubGenerated);
-                                json = jsSerializer.Serialize(dictGenerated);
+                                row = new Dictionary<string, object>();
+                                row.Add("Status", "Success");
+                                row.Add("StatusMsg", "Success");
+                                rows.Add(row);
+                                json = jsSerializer.Serialize(rows);
                             }
                             else
                             {
-                                dictSubGenerated = new Dictionary<string, object>();
-                                dictSubGenerated.Add("Status", "error");
-                                dictSubGenerated.Add("StatusMsg", "User Id Not Found..");
-                                dictGenerated.Add(dictSubGenerated);
-                                json = jsSerializer.Serialize(dictGenerated);
+                                row = new Dictionary<string, object>();
+                                row.Add("Status", "error");
+                                row.Add("StatusMsg", "User Id Not Found..");
+                                rows.Add(row);
+                                json = jsSerializer.Serialize(rows);
                             }
                     }
                     else
@@ -254,14 +254,14 @@ namespace wcfhumanity
             }
             catch (Exception ex)
             {
-                dictSubGenerated = new Dictionary<string, object>();
+                row = new Dictionary<string, object>();
 
-                dictSubGenerated.Add("Status", "error");
-                dictSubGenerated.Add("StatusMsg", ex.Message.ToString());
+                row.Add("Status", "error");
+                row.Add("StatusMsg", ex.Message.ToString());
 
-                dictGenerated.Add(dictSubGenerated);
+                rows.Add(row);
 
-                json = jsSerializer.Serialize(dictGenerated);
+                json = jsSerializer.Serialize(rows);
 
             }
 
@@ -273,10 +273,10 @@ namespace wcfhumanity
         public string DeleteUserEvent(string requestData)
         {
             string json = "";
-            List<Dictionary<string, object>> dictSubGenerated2 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated;
-            List<Dictionary<string, object>> dictGenerated = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated1;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> row;
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
             try
@@ -309,13 +309,13 @@ namespace wcfhumanity
                     long Response = SqlHelper.ExecuteNonQuery(connString, "SP_Delete_Event_By_EventID", new object[] { Convert.ToInt64(EventId), Convert.ToInt64(LoginId) });
                     if (Response > 0)
                     {
-                        dictSubGenerated1 = new Dictionary<string, object>();
+                        responsedata = new Dictionary<string, object>();
 
-                        dictSubGenerated1.Add("Status", "success");
+                        responsedata.Add("Status", "success");
 
-                        dictSubGenerated2.Add(dictSubGenerated1);
+                        responseDatalist.Add(responsedata);
 
-                        json = jsSerializer.Serialize(dictSubGenerated2);
+                        json = jsSerializer.Serialize(responseDatalist);
 
                     }
                     else
@@ -330,14 +330,14 @@ namespace wcfhumanity
             }
             catch (Exception ex)
             {
-                dictSubGenerated = new Dictionary<string, object>();
+                row = new Dictionary<string, object>();
 
-                dictSubGenerated.Add("Status", "error");
-                dictSubGenerated.Add("StatusMsg", ex.Message.ToString());
+                row.Add("Status", "error");
+                row.Add("StatusMsg", ex.Message.ToString());
 
-                dictGenerated.Add(dictSubGenerated);
+                rows.Add(row);
 
-                json = jsSerializer.Serialize(dictGenerated);
+                json = jsSerializer.Serialize(rows);
 
             }
 
@@ -348,10 +348,10 @@ namespace wcfhumanity
         public string ShareEventInfo(string requestData)
         {
             string json = "";
-            List<Dictionary<string, object>> dictSubGenerated2 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated;
-            List<Dictionary<string, object>> dictGenerated = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated1;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> row;
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
             try
@@ -425,7 +425,7 @@ namespace wcfhumanity
                         {
                             throw new Exception("Event Celebrate Oraganization Name Missing");
                         }
-                        dictSubGenerated1 = new Dictionary<string, object>();
+                        responsedata = new Dictionary<string, object>();
                         foreach (DataRow dr in dt.Rows)
                         {
                             string EventInfo = "";
@@ -463,10 +463,10 @@ namespace wcfhumanity
                                 EventInfo = EventInfo + "EventCelebrateOrgEmail:" + dr["EventCelebrateOrgEmail1"].ToString();
                             }
 
-                            dictSubGenerated1.Add("responseData", EventInfo);
+                            responsedata.Add("responseData", EventInfo);
                         }
-                        dictSubGenerated2.Add(dictSubGenerated1);
-                        json = jsSerializer.Serialize(dictSubGenerated2);
+                        responseDatalist.Add(responsedata);
+                        json = jsSerializer.Serialize(responseDatalist);
                     }
                     else
                     {
@@ -480,14 +480,14 @@ namespace wcfhumanity
             }
             catch (Exception ex)
             {
-                dictSubGenerated = new Dictionary<string, object>();
+                row = new Dictionary<string, object>();
 
-                dictSubGenerated.Add("Status", "error");
-                dictSubGenerated.Add("StatusMsg", ex.Message.ToString());
+                row.Add("Status", "error");
+                row.Add("StatusMsg", ex.Message.ToString());
 
-                dictGenerated.Add(dictSubGenerated);
+                rows.Add(row);
 
-                json = jsSerializer.Serialize(dictGenerated);
+                json = jsSerializer.Serialize(rows);
 
             }
 
@@ -498,10 +498,10 @@ namespace wcfhumanity
         public string GetAllEvent(string requestData)
         {
             string json = "";
-            List<Dictionary<string, object>> dictSubGenerated1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated;
-            List<Dictionary<string, object>> dictGenerated = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated2;
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> row;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
             try
@@ -528,28 +528,28 @@ namespace wcfhumanity
                     }
                     foreach (DataRow dr in dt.Rows)
                     {
-                        dictSubGenerated = new Dictionary<string, object>();
+                        row = new Dictionary<string, object>();
 
                         foreach (DataColumn dc in ds.Tables[0].Columns)
                         {
                             if (Convert.ToString(dc.ColumnName) == "EventId")
-                                dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                row.Add(dc.ColumnName, dr[dc]);
                             else if (Convert.ToString(dc.ColumnName) == "EventTitle")
-                                dictSubGenerated.Add(dc.ColumnName, WebUtility.HtmlDecode(Convert.ToString(dr[dc])));
+                                row.Add(dc.ColumnName, WebUtility.HtmlDecode(Convert.ToString(dr[dc])));
                             else if (Convert.ToString(dc.ColumnName) == "EventDate")
-                                dictSubGenerated.Add(dc.ColumnName, Convert.ToString(Convert.ToDateTime(dr[dc]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
+                                row.Add(dc.ColumnName, Convert.ToString(Convert.ToDateTime(dr[dc]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
                             else if (Convert.ToString(dc.ColumnName) == "OrgName")
-                                dictSubGenerated.Add(dc.ColumnName, WebUtility.HtmlDecode(Convert.ToString(dr[dc])));
+                                row.Add(dc.ColumnName, WebUtility.HtmlDecode(Convert.ToString(dr[dc])));
                         }
 
-                        dictSubGenerated1.Add(dictSubGenerated);
+                        rows.Add(row);
                     }
-                    dictSubGenerated2 = new Dictionary<string, object>();
-                    dictSubGenerated2.Add("responseData", dictSubGenerated1);
-                    dictSubGenerated2.Add("Status", "success");
-                    dictGenerated.Add(dictSubGenerated2);
+                    responsedata = new Dictionary<string, object>();
+                    responsedata.Add("responseData", rows);
+                    responsedata.Add("Status", "success");
+                    responseDatalist.Add(responsedata);
 
-                    json = jsSerializer.Serialize(dictGenerated);
+                    json = jsSerializer.Serialize(responseDatalist);
 
                 }
                 else
@@ -559,14 +559,14 @@ namespace wcfhumanity
             }
             catch (Exception ex)
             {
-                dictSubGenerated = new Dictionary<string, object>();
+                row = new Dictionary<string, object>();
 
-                dictSubGenerated.Add("Status", "error");
-                dictSubGenerated.Add("StatusMsg", ex.Message.ToString());
+                row.Add("Status", "error");
+                row.Add("StatusMsg", ex.Message.ToString());
 
-                dictSubGenerated1.Add(dictSubGenerated);
+                rows.Add(row);
 
-                json = jsSerializer.Serialize(dictSubGenerated1);
+                json = jsSerializer.Serialize(rows);
 
             }
 
@@ -576,16 +576,16 @@ namespace wcfhumanity
         public string GetEventById(string requestData)
         {
             string json = "";
-            List<Dictionary<string, object>> dictSubGenerated1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated;
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> row;
 
-            List<Dictionary<string, object>> dictSubGenerated3 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated4;
-            List<Dictionary<string, object>> dictSubGenerated5 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated6;
+            List<Dictionary<string, object>> serviceRows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> serviceRow;
+            List<Dictionary<string, object>> beneficialRows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> beneficialRow;
 
-            List<Dictionary<string, object>> dictGenerated = new List<Dictionary<string, object>>();
-            Dictionary<string, object> dictSubGenerated2;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
             try
@@ -657,57 +657,57 @@ namespace wcfhumanity
                             }
                             foreach (DataRow dr in dt.Rows)
                             {
-                                dictSubGenerated = new Dictionary<string, object>();
+                                row = new Dictionary<string, object>();
 
                                 foreach (DataColumn dc in EventList.Tables[0].Columns)
                                 {
                                     if (Convert.ToString(dc.ColumnName) == "EventId")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventTitle")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventAddress")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventDate")
-                                        dictSubGenerated.Add(dc.ColumnName, Convert.ToString(Convert.ToDateTime(dr[dc]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
+                                        row.Add(dc.ColumnName, Convert.ToString(Convert.ToDateTime(dr[dc]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
                                     else if (Convert.ToString(dc.ColumnName) == "OrgName")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "HandlerName")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "HandlerAddress")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "HandlerMobile1")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "HandlerMobile2")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "HandlerEmail1")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "HandlerEmail2")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventType")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "NoOfMembers")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventCelebrateOrgName")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventCelebrateOrgAddress")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventCelebrateOrgMobile1")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventCelebrateOrgMobile2")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventCelebrateOrgEmail1")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventCelebrateOrgEmail2")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventDetails")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "CreateDateTime")
-                                        dictSubGenerated.Add(dc.ColumnName, dr[dc]);
+                                        row.Add(dc.ColumnName, dr[dc]);
 
 
                                 }
 
-                                dictSubGenerated1.Add(dictSubGenerated);
+                                rows.Add(row);
                             }
 
                             DataSet GetService = SqlHelper.ExecuteDataset(connString, "SP_Get_Service_By_EventId", new object[] { Convert.ToInt64(EventId) });
@@ -731,22 +731,22 @@ namespace wcfhumanity
 
                             foreach (DataRow dr in dt2.Rows)
                             {
-                                dictSubGenerated4 = new Dictionary<string, object>();
+                                serviceRow = new Dictionary<string, object>();
 
                                 foreach (DataColumn dc in GetService.Tables[0].Columns)
                                 {
                                     if (Convert.ToString(dc.ColumnName) == "ServiceID")
-                                        dictSubGenerated4.Add(dc.ColumnName, dr[dc]);
+                                        serviceRow.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "ServiceName")
-                                        dictSubGenerated4.Add(dc.ColumnName, dr[dc]);
+                                        serviceRow.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "ServiceNameGuj")
-                                        dictSubGenerated4.Add(dc.ColumnName, dr[dc]);
+                                        serviceRow.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "Status")
-                                        dictSubGenerated4.Add(dc.ColumnName, dr[dc]);
+                                        serviceRow.Add(dc.ColumnName, dr[dc]);
 
                                 }
 
-                                dictSubGenerated3.Add(dictSubGenerated4);
+                                serviceRows.Add(serviceRow);
                             }
 
                             DataSet BeneficialList = SqlHelper.ExecuteDataset(connString, "Get_Benefical_By_EventId", new object[] { Convert.ToInt64(EventId) });
@@ -770,32 +770,32 @@ namespace wcfhumanity
 
                             foreach (DataRow dr in dt3.Rows)
                             {
-                                dictSubGenerated6 = new Dictionary<string, object>();
+                                beneficialRow = new Dictionary<string, object>();
 
                                 foreach (DataColumn dc in BeneficialList.Tables[0].Columns)
                                 {
                                     if (Convert.ToString(dc.ColumnName) == "BeneficialId")
-                                        dictSubGenerated6.Add(dc.ColumnName, dr[dc]);
+                                        beneficialRow.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "BeneficialName")
-                                        dictSubGenerated6.Add(dc.ColumnName, dr[dc]);
+                                        beneficialRow.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "EventId")
-                                        dictSubGenerated6.Add(dc.ColumnName, dr[dc]);
+                                        beneficialRow.Add(dc.ColumnName, dr[dc]);
                                     else if (Convert.ToString(dc.ColumnName) == "Status")
-                                        dictSubGenerated6.Add(dc.ColumnName, dr[dc]);
+                                        beneficialRow.Add(dc.ColumnName, dr[dc]);
 
                                 }
 
-                                dictSubGenerated5.Add(dictSubGenerated6);
+                                beneficialRows.Add(beneficialRow);
                             }
 
-                            dictSubGenerated2 = new Dictionary<string, object>();
-                            dictSubGenerated2.Add("responseData", dictSubGenerated1);
-                            dictSubGenerated2.Add("ServiceDetails", dictSubGenerated3);
-                            dictSubGenerated2.Add("BeneficialDetails", dictSubGenerated5);
-                            dictSubGenerated2.Add("Status", "success");
-                            dictGenerated.Add(dictSubGenerated2);
+                            responsedata = new Dictionary<string, object>();
+                            responsedata.Add("responseData", rows);
+                            responsedata.Add("ServiceDetails", serviceRows);
+                            responsedata.Add("BeneficialDetails", beneficialRows);
+                            responsedata.Add("Status", "success");
+                            responseDatalist.Add(responsedata);
 
-                            json = jsSerializer.Serialize(dictGenerated);
+                            json = jsSerializer.Serialize(responseDatalist);
 
 
                         }
@@ -817,14 +817,14 @@ namespace wcfhumanity
 
             catch (Exception ex)
             {
-                dictSubGenerated = new Dictionary<string, object>();
+                row = new Dictionary<string, object>();
 
-                dictSubGenerated.Add("Status", "error");
-                dictSubGenerated.Add("StatusMsg", ex.Message.ToString());
+                row.Add("Status", "error");
+                row.Add("StatusMsg", ex.Message.ToString());
 
-                dictSubGenerated1.Add(dictSubGenerated);
+                rows.Add(row);
 
-                json = jsSerializer.Serialize(dictSubGenerated1);
+                json = jsSerializer.Serialize(rows);
 
             }
 
