@@ -63,15 +63,15 @@ namespace wcfhumanity
                                 throw (new Exception("Oraganization Name Missing"));
                             }
                             //------------------------------------------------------------------------
-                            foreach (DataRow dr1 in dt.Rows)
+                            foreach (DataRow dr in dt.Rows)
                             {
                                 objModuleData = new Dictionary<string, object>();
                                 foreach (System.Data.DataColumn col in dsEvent.Tables[0].Columns)
                                 {
-                                    if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr1[col]);
-                                    else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
-                                    else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr1[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
-                                    else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
+                                    if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr[col]);
+                                    else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
+                                    else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
+                                    else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
                                 }
                                 objListModuleData.Add(objModuleData);
                             }
@@ -160,15 +160,15 @@ namespace wcfhumanity
                                 throw (new Exception("Oraganization Name Missing"));
                             }
                             //------------------------------------------------------------------------
-                            foreach (DataRow dr1 in dt.Rows)
+                            foreach (DataRow dr in dt.Rows)
                             {
                                 objModuleData = new Dictionary<string, object>();
                                 foreach (System.Data.DataColumn col in dsEvent.Tables[0].Columns)
                                 {
-                                    if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr1[col]);
-                                    else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
-                                    else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr1[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
-                                    else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
+                                    if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr[col]);
+                                    else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
+                                    else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
+                                    else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
                                 }
                                 objListModuleData.Add(objModuleData);
                             }
@@ -242,16 +242,16 @@ namespace wcfhumanity
                         throw (new Exception("Oraganization Name Missing"));
                     }
                     //------------------------------------------------------------------------
-                    foreach (DataRow dr1 in dt.Rows)
+                    foreach (DataRow dr in dt.Rows)
                     {
                         objModuleData = new Dictionary<string, object>();
                         foreach (System.Data.DataColumn col in dsEvent.Tables[0].Columns)
                         {
-                            if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr1[col]);
-                            else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, dr1[col]);
-                            else if (Convert.ToString(col.ColumnName) == "EventAddress") objModuleData.Add(col.ColumnName, dr1[col]);
-                            else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr1[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
-                            else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, dr1[col]);
+                            if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr[col]);
+                            else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, dr[col]);
+                            else if (Convert.ToString(col.ColumnName) == "EventAddress") objModuleData.Add(col.ColumnName, dr[col]);
+                            else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
+                            else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, dr[col]);
                         }
                         objListModuleData.Add(objModuleData);
                     }
@@ -328,15 +328,15 @@ namespace wcfhumanity
                             throw (new Exception("Oraganization Name Missing"));
                         }
                         //------------------------------------------------------------------------
-                        foreach (DataRow dr1 in dt.Rows)
+                        foreach (DataRow dr in dt.Rows)
                         {
                             objModuleData = new Dictionary<string, object>();
                             foreach (System.Data.DataColumn col in dsEvent.Tables[0].Columns)
                             {
-                                if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr1[col]);
-                                else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
-                                else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr1[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
-                                else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
+                                if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr[col]);
+                                else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
+                                else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
+                                else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
                             }
                             objListModuleData.Add(objModuleData);
                         }
@@ -421,15 +421,15 @@ namespace wcfhumanity
                             throw (new Exception("Oraganization Name Missing"));
                         }
                         //------------------------------------------------------------------------
-                        foreach (DataRow dr1 in dt.Rows)
+                        foreach (DataRow dr in dt.Rows)
                         {
                             objModuleData = new Dictionary<string, object>();
                             foreach (System.Data.DataColumn col in dsEvent.Tables[0].Columns)
                             {
-                                if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr1[col]);
-                                else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
-                                else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr1[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
-                                else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr1[col].ToString()));
+                                if (Convert.ToString(col.ColumnName) == "EventId") objModuleData.Add(col.ColumnName, dr[col]);
+                                else if (Convert.ToString(col.ColumnName) == "EventTitle") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
+                                else if (Convert.ToString(col.ColumnName) == "EventDate") objModuleData.Add(col.ColumnName, Convert.ToString(Convert.ToDateTime(dr[col]).ToString("dd/MM/yyyy")).Replace(" 12:00:00 AM", ""));
+                                else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, System.Net.WebUtility.HtmlDecode(dr[col].ToString()));
                             }
                             objListModuleData.Add(objModuleData);
                         }
@@ -506,32 +506,32 @@ namespace wcfhumanity
                             if (dt.Columns.Contains("LoginId"))
                             {
                                 DataSet dsProfile = SqlHelper.ExecuteDataset(connString, "Get_User_Info_By_registrationId", Convert.ToUInt64(dt.Rows[0].ItemArray[1]));
-                                foreach (DataRow dr1 in dsProfile.Tables[0].Rows)
+                                foreach (DataRow dr in dsProfile.Tables[0].Rows)
                                 {
                                     objModuleData = new Dictionary<string, object>();
                                     foreach (System.Data.DataColumn col in dsProfile.Tables[0].Columns)
                                     {
-                                        if (Convert.ToString(col.ColumnName) == "RegistartionId") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "OrgAddress1") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "OrgAddress2") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "OrgEstDate") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "ContactPersonName") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "Address1") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "Address2") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "State") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "City") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "Pincode") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "EmailId1") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "EmailId2") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "ContactNO1") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "ContactNO2") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "DateOfBirth") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "Qualification") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "Gender") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "Age") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "ServiceTypeId") objModuleData.Add(col.ColumnName, dr1[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "ProfileImage") objModuleData.Add(col.ColumnName, @sDomainName1 + "profile-images/" + Convert.ToString(dr1[col]));
+                                        if (Convert.ToString(col.ColumnName) == "RegistartionId") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "OrgName") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "OrgAddress1") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "OrgAddress2") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "OrgEstDate") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "ContactPersonName") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "Address1") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "Address2") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "State") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "City") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "Pincode") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "EmailId1") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "EmailId2") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "ContactNO1") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "ContactNO2") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "DateOfBirth") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "Qualification") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "Gender") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "Age") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "ServiceTypeId") objModuleData.Add(col.ColumnName, dr[col]);
+                                        else if (Convert.ToString(col.ColumnName) == "ProfileImage") objModuleData.Add(col.ColumnName, @sDomainName1 + "profile-images/" + Convert.ToString(dr[col]));
                                     }
                                     objListModuleData.Add(objModuleData);
                                 }

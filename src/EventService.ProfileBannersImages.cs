@@ -245,8 +245,8 @@ namespace wcfhumanity
             List<Dictionary<string, object>> rowsList = new List<Dictionary<string, object>>();
             Dictionary<string, object> row;
 
-            List<Dictionary<string, object>> rowsList1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row1;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             try
@@ -302,14 +302,14 @@ namespace wcfhumanity
                                 rowsList.Add(row);
                             }
 
-                            row1 = new Dictionary<string, object>();
-                            row1.Add("responseData", rowsList);
-                            row1.Add("Status", "success");
+                            responsedata = new Dictionary<string, object>();
+                            responsedata.Add("responseData", rowsList);
+                            responsedata.Add("Status", "success");
 
-                            rowsList1.Add(row1);
+                            responseDatalist.Add(responsedata);
 
 
-                            returnData = serializer.Serialize(rowsList1);
+                            returnData = serializer.Serialize(responseDatalist);
                         }
                         else
                         { throw new Exception("No Records Found."); }
@@ -341,8 +341,8 @@ namespace wcfhumanity
             List<Dictionary<string, object>> rowsList = new List<Dictionary<string, object>>();
             Dictionary<string, object> row;
 
-            List<Dictionary<string, object>> rowsList1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row1;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             try
@@ -401,14 +401,14 @@ namespace wcfhumanity
                             rowsList.Add(row);
                         }
 
-                        row1 = new Dictionary<string, object>();
-                        row1.Add("responseData", rowsList);
-                        row1.Add("Status", "success");
+                        responsedata = new Dictionary<string, object>();
+                        responsedata.Add("responseData", rowsList);
+                        responsedata.Add("Status", "success");
 
-                        rowsList1.Add(row1);
+                        responseDatalist.Add(responsedata);
 
 
-                        returnData = serializer.Serialize(rowsList1);
+                        returnData = serializer.Serialize(responseDatalist);
                     }
                     else
                     { throw new Exception("No Records Found."); }
@@ -472,16 +472,16 @@ namespace wcfhumanity
 
                     if (result.Tables[1].Rows.Count > 0 )
                     {
-                        DataTable dtPost1 = result.Tables[1];
+                        DataTable dtFamily = result.Tables[1];
 
                         #region Set throw()
-                        if (!dtPost1.Columns.Contains("MemName")) { throw new Exception("Family Member Name is Missing"); }
-                        if (!dtPost1.Columns.Contains("MemRelation")) { throw new Exception("Family Member Relationship is Missing"); }
+                        if (!dtFamily.Columns.Contains("MemName")) { throw new Exception("Family Member Name is Missing"); }
+                        if (!dtFamily.Columns.Contains("MemRelation")) { throw new Exception("Family Member Relationship is Missing"); }
                         #endregion
 
                         gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_User_FamilyDetails_delete_By_Login", new object[] { LoginIdd });
 
-                        foreach (DataRow r in dtPost1.Rows)
+                        foreach (DataRow r in dtFamily.Rows)
                         {
                             gift2humanity.SqlHelper.ExecuteNonQuery(connString, "SP_User_FamilyDetails_Save", new object[] { LoginIdd, r["MemName"].ToString(), r["MemRelation"].ToString() });
                         }
@@ -669,8 +669,8 @@ namespace wcfhumanity
             List<Dictionary<string, object>> rowsList = new List<Dictionary<string, object>>();
             Dictionary<string, object> row;
 
-            List<Dictionary<string, object>> rowsList1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row1;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             try
@@ -724,14 +724,14 @@ namespace wcfhumanity
                             rowsList.Add(row);
                         }
 
-                        row1 = new Dictionary<string, object>();
-                        row1.Add("responseData", rowsList);
-                        row1.Add("Status", "success");
+                        responsedata = new Dictionary<string, object>();
+                        responsedata.Add("responseData", rowsList);
+                        responsedata.Add("Status", "success");
 
-                        rowsList1.Add(row1);
+                        responseDatalist.Add(responsedata);
 
 
-                        returnData = serializer.Serialize(rowsList1);
+                        returnData = serializer.Serialize(responseDatalist);
                     }
                     else
                     { throw new Exception("No Records Found."); }
@@ -761,8 +761,8 @@ namespace wcfhumanity
             List<Dictionary<string, object>> rowsList = new List<Dictionary<string, object>>();
             Dictionary<string, object> row;
 
-            List<Dictionary<string, object>> rowsList1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row1;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             try
@@ -795,15 +795,15 @@ namespace wcfhumanity
                         rowsList.Add(row);
                     }
 
-                    row1 = new Dictionary<string, object>();
-                    row1.Add("responseData", rowsList);
-                    row1.Add("Status", "success");
-                    row1.Add("StatusMsg", "success");
+                    responsedata = new Dictionary<string, object>();
+                    responsedata.Add("responseData", rowsList);
+                    responsedata.Add("Status", "success");
+                    responsedata.Add("StatusMsg", "success");
 
-                    rowsList1.Add(row1);
+                    responseDatalist.Add(responsedata);
 
 
-                    returnData = serializer.Serialize(rowsList1);
+                    returnData = serializer.Serialize(responseDatalist);
                 }
                 else
                 { throw new Exception("No Records Found."); }

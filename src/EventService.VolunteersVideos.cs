@@ -29,27 +29,27 @@ namespace wcfhumanity
         public string Get_Volunteer_Coordinator(string requestData)
         {
             string strJSON = "";
-            List<Dictionary<string, object>> rows1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row1;
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> row;
 
-            List<Dictionary<string, object>> rows2 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row2;
-            JavaScriptSerializer serializer1 = new JavaScriptSerializer();
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
 
 
             try
             {
                 DataSet dt_param_data = convertJsonStringToDataSet(@requestData);
 
-                DataTable dt_data2 = dt_param_data.Tables[0];
+                DataTable dt_param = dt_param_data.Tables[0];
 
-                if (!dt_data2.Columns.Contains("LoginId")) throw new Exception("LoginId Is Missing");
-                if (!dt_data2.Columns.Contains("SessionId")) throw new Exception("SessionId Missing");
-                if (!dt_data2.Columns.Contains("ServiceId")) throw new Exception("ServiceId Missing");
+                if (!dt_param.Columns.Contains("LoginId")) throw new Exception("LoginId Is Missing");
+                if (!dt_param.Columns.Contains("SessionId")) throw new Exception("SessionId Missing");
+                if (!dt_param.Columns.Contains("ServiceId")) throw new Exception("ServiceId Missing");
 
-                string LoginId = Convert.ToString(dt_data2.Rows[0]["LoginId"]);
-                string SessionId = Convert.ToString(dt_data2.Rows[0]["SessionId"]);
-                string ServiceId = Convert.ToString(dt_data2.Rows[0]["ServiceId"]);
+                string LoginId = Convert.ToString(dt_param.Rows[0]["LoginId"]);
+                string SessionId = Convert.ToString(dt_param.Rows[0]["SessionId"]);
+                string ServiceId = Convert.ToString(dt_param.Rows[0]["ServiceId"]);
 
                 if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                 {
@@ -61,22 +61,22 @@ namespace wcfhumanity
                     {
                         foreach (DataRow Row in dt_data.Rows)
                         {
-                            row1 = new Dictionary<string, object>();
+                            row = new Dictionary<string, object>();
                             foreach (DataColumn col in dt_data.Columns)
                             {
-                                if (Convert.ToString(col.ColumnName) == "LoginId") row1.Add(col.ColumnName, (Row[col]));
-                                else if (Convert.ToString(col.ColumnName) == "ServiceId") row1.Add(col.ColumnName, (Row[col]));
-                                else if (Convert.ToString(col.ColumnName) == "IsVolunteer") row1.Add(col.ColumnName, (Row[col]));
-                                else if (Convert.ToString(col.ColumnName) == "IsCoordinator") row1.Add(col.ColumnName, (Row[col]));
+                                if (Convert.ToString(col.ColumnName) == "LoginId") row.Add(col.ColumnName, (Row[col]));
+                                else if (Convert.ToString(col.ColumnName) == "ServiceId") row.Add(col.ColumnName, (Row[col]));
+                                else if (Convert.ToString(col.ColumnName) == "IsVolunteer") row.Add(col.ColumnName, (Row[col]));
+                                else if (Convert.ToString(col.ColumnName) == "IsCoordinator") row.Add(col.ColumnName, (Row[col]));
                             }
-                            rows1.Add(row1);
+                            rows.Add(row);
                         }
-                        row2 = new Dictionary<string, object>();
-                        row2.Add("responseData", rows1);
+                        responsedata = new Dictionary<string, object>();
+                        responsedata.Add("responseData", rows);
 
-                        row2.Add("Status", "success");
-                        rows2.Add(row2);
-                        strJSON = serializer1.Serialize(rows2);
+                        responsedata.Add("Status", "success");
+                        responseDatalist.Add(responsedata);
+                        strJSON = serializer.Serialize(responseDatalist);
                     }
                     else
                     {                        
@@ -90,36 +90,36 @@ namespace wcfhumanity
             }
             catch (Exception ex)
             {
-                row1 = new Dictionary<string, object>();
-                row1.Add("Status", "error");
-                row1.Add("StatusMsg", ex.Message.ToString());
-                rows1.Add(row1);
-                strJSON = serializer1.Serialize(rows1);
+                row = new Dictionary<string, object>();
+                row.Add("Status", "error");
+                row.Add("StatusMsg", ex.Message.ToString());
+                rows.Add(row);
+                strJSON = serializer.Serialize(rows);
             }
             return strJSON.Replace(@"\u0026", "&");
         }
         public string GetVideoServiceWise(string requestData)
         {
             string strJSON = "";
-            List<Dictionary<string, object>> rows1 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row1;
-            List<Dictionary<string, object>> rows2 = new List<Dictionary<string, object>>();
-            Dictionary<string, object> row2;
-            JavaScriptSerializer serializer1 = new JavaScriptSerializer();
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            Dictionary<string, object> row;
+            List<Dictionary<string, object>> responseDatalist = new List<Dictionary<string, object>>();
+            Dictionary<string, object> responsedata;
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
 
             try
             {
                 DataSet dt_param_data = convertJsonStringToDataSet(@requestData);
 
-                DataTable dt_data2 = dt_param_data.Tables[0];
+                DataTable dt_param = dt_param_data.Tables[0];
 
-                if (!dt_data2.Columns.Contains("LoginId")) throw new Exception("LoginId Is Missing");
-                if (!dt_data2.Columns.Contains("SessionId")) throw new Exception("SessionId Missing");
-                if (!dt_data2.Columns.Contains("ServiceId")) throw new Exception("ServiceId Missing");
+                if (!dt_param.Columns.Contains("LoginId")) throw new Exception("LoginId Is Missing");
+                if (!dt_param.Columns.Contains("SessionId")) throw new Exception("SessionId Missing");
+                if (!dt_param.Columns.Contains("ServiceId")) throw new Exception("ServiceId Missing");
 
-                string ServiceId = Convert.ToString(dt_data2.Rows[0]["ServiceId"]);
-                string LoginId = Convert.ToString(dt_data2.Rows[0]["LoginId"]);
-                string SessionId = Convert.ToString(dt_data2.Rows[0]["SessionId"]);
+                string ServiceId = Convert.ToString(dt_param.Rows[0]["ServiceId"]);
+                string LoginId = Convert.ToString(dt_param.Rows[0]["LoginId"]);
+                string SessionId = Convert.ToString(dt_param.Rows[0]["SessionId"]);
 
                 if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                 {
@@ -145,26 +145,26 @@ namespace wcfhumanity
                         }
                         foreach (DataRow Row in dtData.Rows)
                         {
-                            row1 = new Dictionary<string, object>();
+                            row = new Dictionary<string, object>();
                             foreach (DataColumn col in DSData.Tables[0].Columns)
                             {
                                 if (Convert.ToString(col.ColumnName) == "VideoId")
-                                    row1.Add(col.ColumnName, (Row[col]));
+                                    row.Add(col.ColumnName, (Row[col]));
                                 else if (Convert.ToString(col.ColumnName) == "videolink")
-                                    row1.Add(col.ColumnName, (Convert.ToString(Row[col])));
+                                    row.Add(col.ColumnName, (Convert.ToString(Row[col])));
                                 else if (Convert.ToString(col.ColumnName) == "CreatedDateTime")
-                                    row1.Add(col.ColumnName, (Convert.ToString(Row[col])));
+                                    row.Add(col.ColumnName, (Convert.ToString(Row[col])));
                                 else if (Convert.ToString(col.ColumnName) == "Status")
-                                    row1.Add(col.ColumnName, (Row[col]));
+                                    row.Add(col.ColumnName, (Row[col]));
                             }
-                            rows1.Add(row1);
+                            rows.Add(row);
                         }
-                        row2 = new Dictionary<string, object>();
-                        row2.Add("responseData", rows1);
+                        responsedata = new Dictionary<string, object>();
+                        responsedata.Add("responseData", rows);
 
-                        row2.Add("Status", "success");
-                        rows2.Add(row2);
-                        strJSON = serializer1.Serialize(rows2);
+                        responsedata.Add("Status", "success");
+                        responseDatalist.Add(responsedata);
+                        strJSON = serializer.Serialize(responseDatalist);
                     }
                     else
                     {
@@ -178,11 +178,11 @@ namespace wcfhumanity
             }
             catch (Exception ex)
             {
-                row1 = new Dictionary<string, object>();
-                row1.Add("Status", "error");
-                row1.Add("StatusMsg", ex.Message.ToString());
-                rows1.Add(row1);
-                strJSON = serializer1.Serialize(rows1);
+                row = new Dictionary<string, object>();
+                row.Add("Status", "error");
+                row.Add("StatusMsg", ex.Message.ToString());
+                rows.Add(row);
+                strJSON = serializer.Serialize(rows);
             }
             return strJSON.Replace(@"\u0026", "&");
         }

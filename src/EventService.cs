@@ -153,12 +153,12 @@ namespace wcfhumanity
                     long ServiceTypeId = 2;
                     #region Validation Here..............................
 
-                    string[] prm_names3 = { "@ContactNO1" };
-                    object[] prm_values3 = { ContactNO1};
+                    string[] mobile_prm_names = { "@ContactNO1" };
+                    object[] mobile_prm_values = { ContactNO1};
 
-                    List<SqlParameter> Pcoll3 = new List<SqlParameter>();
-                    Pcoll3 = SqlHelper.Set_SQL_Parameters(prm_names3, prm_values3);
-                    long iCount = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "SP_check_mobileno_Duplicate", Pcoll3.ToArray()));
+                    List<SqlParameter> Pmobile_coll = new List<SqlParameter>();
+                    Pmobile_coll = SqlHelper.Set_SQL_Parameters(mobile_prm_names, mobile_prm_values);
+                    long iCount = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "SP_check_mobileno_Duplicate", Pmobile_coll.ToArray()));
                     if (iCount > 0)
                     {
                         throw new Exception("Mobile Number Already Registered.");
@@ -578,12 +578,12 @@ namespace wcfhumanity
                     long ServiceTypeId = 1;
                     #region Validation Here..............................
 
-                    string[] prm_names4 = { "@ContactNO1" };
-                    object[] prm_values4 = { ContactNO1 };
+                    string[] mobile_prm_names = { "@ContactNO1" };
+                    object[] mobile_prm_values = { ContactNO1 };
 
-                    List<SqlParameter> Pcoll4 = new List<SqlParameter>();
-                    Pcoll4 = SqlHelper.Set_SQL_Parameters(prm_names4, prm_values4);
-                    long iCount = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "SP_check_mobileno_Duplicate", Pcoll4.ToArray()));
+                    List<SqlParameter> Pmobile_coll = new List<SqlParameter>();
+                    Pmobile_coll = SqlHelper.Set_SQL_Parameters(mobile_prm_names, mobile_prm_values);
+                    long iCount = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "SP_check_mobileno_Duplicate", Pmobile_coll.ToArray()));
                     if (iCount > 0)
                     {
                         throw new Exception("Mobile Number Already Registered.");

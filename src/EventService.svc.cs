@@ -393,11 +393,11 @@ namespace wcfhumanity
                 String SessionId = Convert.ToString(requestDT.Rows[0]["SessionId"]);
                 if (SessionId.ToString() == Helper.Generate_N_Validate_Session(LoginId))
                 {
-                    DataSet resultDS1 = SqlHelper.ExecuteDataset(connString, "SP_Get_LoginInfo_By_MobileNo", MobileNo);
-                    DataTable resultDT1 = resultDS1.Tables[0];
-                    if (resultDT1.Rows.Count > 0)
+                    DataSet loginDS = SqlHelper.ExecuteDataset(connString, "SP_Get_LoginInfo_By_MobileNo", MobileNo);
+                    DataTable loginDT = loginDS.Tables[0];
+                    if (loginDT.Rows.Count > 0)
                     {
-                        if (resultDT1.Columns.Contains("LoginId"))
+                        if (loginDT.Columns.Contains("LoginId"))
                         {
                             DataSet resultDS = SqlHelper.ExecuteDataset(connString, "SP_Get_AllUser_By_ServiceId", Convert.ToUInt64(LoginId), Convert.ToUInt64(ServiceId));
                             foreach (DataRow resultDR in resultDS.Tables[0].Rows)
@@ -486,13 +486,13 @@ namespace wcfhumanity
                             }
                         }
 
-                        if (resultDT1.Columns.Contains("LoginId"))
+                        if (loginDT.Columns.Contains("LoginId"))
                         {
-                            DataSet resultDS1_1 = SqlHelper.ExecuteDataset(connString, "SP_Get_Service_By_LoginId", Convert.ToUInt64(resultDT1.Rows[0].ItemArray[0]));                     
-                            foreach (DataRow resultDR in resultDS1_1.Tables[0].Rows)
+                            DataSet serviceDS = SqlHelper.ExecuteDataset(connString, "SP_Get_Service_By_LoginId", Convert.ToUInt64(loginDT.Rows[0].ItemArray[0]));                     
+                            foreach (DataRow resultDR in serviceDS.Tables[0].Rows)
                             {
                                 result_resultErrObj = new Dictionary<String, Object>();
-                                foreach (DataColumn DC in resultDS1_1.Tables[0].Columns)
+                                foreach (DataColumn DC in serviceDS.Tables[0].Columns)
                                 {
                                     if (Convert.ToString(DC.ColumnName) == "ServiceID")
                                         result_resultErrObj.Add(DC.ColumnName, resultDR[DC]);
@@ -507,11 +507,11 @@ namespace wcfhumanity
                                
                             }
                             
-                            DataSet resultDS2 = SqlHelper.ExecuteDataset(connString, "SP_User_ReferenceDetails_Get", Convert.ToUInt64(resultDT1.Rows[0].ItemArray[0]));                            
-                            foreach (DataRow resultDR in resultDS2.Tables[0].Rows)
+                            DataSet referenceDS = SqlHelper.ExecuteDataset(connString, "SP_User_ReferenceDetails_Get", Convert.ToUInt64(loginDT.Rows[0].ItemArray[0]));                            
+                            foreach (DataRow resultDR in referenceDS.Tables[0].Rows)
                             {
                                 user_Reference_resultErrObj = new Dictionary<String, Object>();
-                                foreach (DataColumn DC in resultDS2.Tables[0].Columns)
+                                foreach (DataColumn DC in referenceDS.Tables[0].Columns)
                                 {
                                     if (Convert.ToString(DC.ColumnName) == "ReferenceByName")
                                         user_Reference_resultErrObj.Add(DC.ColumnName, resultDR[DC]);
@@ -532,11 +532,11 @@ namespace wcfhumanity
 
                             }
 
-                            DataSet resultDS3 = SqlHelper.ExecuteDataset(connString, "SP_User_FamilyDetails_Get", Convert.ToUInt64(resultDT1.Rows[0].ItemArray[0]));
-                            foreach (DataRow resultDR in resultDS3.Tables[0].Rows)
+                            DataSet familyDS = SqlHelper.ExecuteDataset(connString, "SP_User_FamilyDetails_Get", Convert.ToUInt64(loginDT.Rows[0].ItemArray[0]));
+                            foreach (DataRow resultDR in familyDS.Tables[0].Rows)
                             {
                                 user_Family_resultErrObj = new Dictionary<String, Object>();
-                                foreach (DataColumn DC in resultDS3.Tables[0].Columns)
+                                foreach (DataColumn DC in familyDS.Tables[0].Columns)
                                 {
                                     if (Convert.ToString(DC.ColumnName) == "FamilyMemName")
                                         user_Family_resultErrObj.Add(DC.ColumnName, resultDR[DC]);
@@ -644,12 +644,12 @@ namespace wcfhumanity
                     Int64 ServiceTypeId = 1;
 
 
-                    String[] myParameter1 = { "@ContactNO1" };
-                    Object[] myValue1 = { ContactNO1 };
-                    List<SqlParameter> mySqlParameter1 = new List<SqlParameter>();
-                    mySqlParameter1 = SqlHelper.Set_SQL_Parameters(myParameter1, myValue1);
+                    String[] myParameter_mobile = { "@ContactNO1" };
+                    Object[] myValue_mobile = { ContactNO1 };
+                    List<SqlParameter> mySqlParameter_mobile = new List<SqlParameter>();
+                    mySqlParameter_mobile = SqlHelper.Set_SQL_Parameters(myParameter_mobile, myValue_mobile);
 
-                    Int64 SameOrg = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "SP_check_mobileno_Duplicate", mySqlParameter1.ToArray()));
+                    Int64 SameOrg = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "SP_check_mobileno_Duplicate", mySqlParameter_mobile.ToArray()));
                     if (SameOrg > 0)
                     {
                         throw new Exception("Mobile Number Already Registered.");
@@ -667,19 +667,19 @@ namespace wcfhumanity
 
                     List<SqlParameter> mySqlParameter = new List<SqlParameter>();
                     mySqlParameter = SqlHelper.Set_SQL_Parameters(myParameter, myValue);
-                    Int64 RegistartionId1 = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "Registration_Individual_Save", mySqlParameter.ToArray()));
+                    Int64 SavedRegistartionId = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, CommandType.StoredProcedure, "Registration_Individual_Save", mySqlParameter.ToArray()));
 
 
-                    if (RegistartionId1 > 0)
+                    if (SavedRegistartionId > 0)
                     {
                         Int64 LoginId_Out = 0;
                         String Password = "";
 
                         String[] myParameter_login = { "@LoginID", "@RegistartionID", "@MobileNo", "@Password", "@FirstTimePasswordChanged" };
-                        Object[] myValue_login = { LoginId_Out, RegistartionId1, ContactNO1, Password, 0 };
+                        Object[] myValue_login = { LoginId_Out, SavedRegistartionId, ContactNO1, Password, 0 };
                         List<SqlParameter> mySqlParameter_login = new List<SqlParameter>();
                         mySqlParameter_login = SqlHelper.Set_SQL_Parameters(myParameter_login, myValue_login);
-                        Int64 LoginId = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save", (LoginId_Out), (RegistartionId1), (ContactNO1),(Password), (0)));
+                        Int64 LoginId = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save", (LoginId_Out), (SavedRegistartionId), (ContactNO1),(Password), (0)));
                         if (LoginId <= 0)
                             throw new Exception("Registartion Not Successfully.");
                     }
