@@ -109,10 +109,6 @@ namespace wcfhumanity
                     {
                         Int64 LoginId = 0;
                         string PinNO = GetRandomPasswordUsingGUID(6);
-                        string[] strLoginParams = { "@LoginID", "@RegistartionID", "@MobileNo", "@Password", "@FirstTimePasswordChanged" };
-                        object[] objLoginParams = { LoginId, iOrgRegId, ContactNO1, PinNO, 0 };
-                        List<SqlParameter> sqlLoginParams = new List<SqlParameter>();
-                        sqlLoginParams = SqlHelper.Set_SQL_Parameters(strLoginParams, objLoginParams);
                         Int64 iLoginID = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save",
                             LoginId, iOrgRegId, ContactNO1, PinNO, 0));
                         if (iLoginID > 0)

@@ -107,8 +107,7 @@ namespace wcfhumanity
                 json = ser.Serialize(objListModuleData);
             }
 
-            string result1 = json.Replace(@"\u0026", "&");
-            return result1;
+            return json.Replace(@"\u0026", "&");
         }
 
         public string GetUpCommingEvent(string requestData)
@@ -200,8 +199,7 @@ namespace wcfhumanity
                 json = ser.Serialize(objListModuleData);
             }
 
-            string result1 = json.Replace(@"\u0026", "&");
-            return result1;
+            return json.Replace(@"\u0026", "&");
         }
 
         public string GetEventByServiceId(string requestData)
@@ -217,7 +215,7 @@ namespace wcfhumanity
                 DataSet requestdataset = convertJsonStringToDataSet(requestData);
                 DataTable dtRecords;
                 dtRecords = requestdataset.Tables[0];
-                String strServiceId = @dtRecords.Rows[0].ItemArray[0].ToString();
+                String strServiceId = dtRecords.Rows[0].ItemArray[0].ToString();
 
                 DataSet dsEvent;
                 dsEvent = SqlHelper.ExecuteDataset(connString, "SP_Event_View_By_ServiceId", Convert.ToInt64(strServiceId));
@@ -276,8 +274,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace(@"\u0026", "&");
-            return result1;
+            return json.Replace(@"\u0026", "&");
         }
 
         public string GetPastEventByServiceId(string requestData)
@@ -366,8 +363,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace(@"\u0026", "&");
-            return result1;
+            return json.Replace(@"\u0026", "&");
         }
 
         public string GetUpCommingEventByServiceId(string requestData)
@@ -459,8 +455,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace(@"\u0026", "&");
-            return result1;
+            return json.Replace(@"\u0026", "&");
         }
         public string GetProfileInfo(string requestData)
         {
@@ -531,7 +526,7 @@ namespace wcfhumanity
                                         else if (Convert.ToString(col.ColumnName) == "Gender") objModuleData.Add(col.ColumnName, dr[col]);
                                         else if (Convert.ToString(col.ColumnName) == "Age") objModuleData.Add(col.ColumnName, dr[col]);
                                         else if (Convert.ToString(col.ColumnName) == "ServiceTypeId") objModuleData.Add(col.ColumnName, dr[col]);
-                                        else if (Convert.ToString(col.ColumnName) == "ProfileImage") objModuleData.Add(col.ColumnName, @sDomainName1 + "profile-images/" + Convert.ToString(dr[col]));
+                                        else if (Convert.ToString(col.ColumnName) == "ProfileImage") objModuleData.Add(col.ColumnName, sApiDomainName + "profile-images/" + Convert.ToString(dr[col]));
                                     }
                                     objListModuleData.Add(objModuleData);
                                 }
@@ -615,8 +610,7 @@ namespace wcfhumanity
 
                 json = ser.Serialize(objListModuleData);
             }
-            string result1 = json.Replace(@"\u0026", "&");
-            return result1;
+            return json.Replace(@"\u0026", "&");
         }
     }
 }

@@ -719,7 +719,7 @@ namespace wcfhumanity
                                 else if (Convert.ToString(col.ColumnName) == "EventId")
                                     row.Add(col.ColumnName, dr[col]);
                                 else if (Convert.ToString(col.ColumnName) == "EventImageName")
-                                    row.Add(col.ColumnName, sDomainName1 + "event-images/" + Convert.ToString(dr[col]));
+                                    row.Add(col.ColumnName, sApiDomainName + "event-images/" + Convert.ToString(dr[col]));
                             }
                             rowsList.Add(row);
                         }
@@ -790,7 +790,7 @@ namespace wcfhumanity
                             else if (Convert.ToString(col.ColumnName) == "EventId")
                                 row.Add(col.ColumnName, dr[col]);
                             else if (Convert.ToString(col.ColumnName) == "EventImageName")
-                                row.Add(col.ColumnName, sDomainName1 + "event-images/" + Convert.ToString(dr[col]));
+                                row.Add(col.ColumnName, sApiDomainName + "event-images/" + Convert.ToString(dr[col]));
                         }
                         rowsList.Add(row);
                     }

@@ -25,7 +25,7 @@ namespace wcfhumanity
     {
         string connString = System.Web.Configuration.WebConfigurationManager.ConnectionStrings["connString"].ConnectionString;
         string sDomainName = "https://donations.example/";
-        string sDomainName1 = "https://api.donations.example/";
+        string sApiDomainName = "https://api.donations.example/";
         public string Get_Volunteer_Coordinator(string requestData)
         {
             string strJSON = "";
@@ -39,7 +39,7 @@ namespace wcfhumanity
 
             try
             {
-                DataSet dt_param_data = convertJsonStringToDataSet(@requestData);
+                DataSet dt_param_data = convertJsonStringToDataSet(requestData);
 
                 DataTable dt_param = dt_param_data.Tables[0];
 
@@ -109,7 +109,7 @@ namespace wcfhumanity
 
             try
             {
-                DataSet dt_param_data = convertJsonStringToDataSet(@requestData);
+                DataSet dt_param_data = convertJsonStringToDataSet(requestData);
 
                 DataTable dt_param = dt_param_data.Tables[0];
 

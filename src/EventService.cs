@@ -176,10 +176,6 @@ namespace wcfhumanity
                     {
                         long loginID = 0;
                         string Password = GetRandomPasswordUsingGUID(6);
-                        string[] login_prm_names = { "@LoginID", "@RegistrationID", "@MobileNo", "@Password", "@FirstTimePasswordChanged" };
-                        object[] login_prm_values = { loginID, oResult, ContactNO1, Password, 0 };
-                        List<SqlParameter> Plogin_coll = new List<SqlParameter>();
-                        Plogin_coll = SqlHelper.Set_SQL_Parameters(login_prm_names, login_prm_values);
                         long r = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save",  loginID, oResult, ContactNO1, Password, 0));
                         if(r > 0)
                         {
@@ -601,10 +597,6 @@ namespace wcfhumanity
                     {
                         long loginID = 0;
                         string Password = GetRandomPasswordUsingGUID(6);
-                        string[] login_prm_names = { "@LoginID", "@RegistartionID", "@MobileNo", "@Password", "@FirstTimePasswordChanged" };
-                        object[] login_prm_values = { loginID, oResult, ContactNO1, Password, 0 };
-                        List<SqlParameter> Plogin_coll = new List<SqlParameter>();
-                        Plogin_coll = SqlHelper.Set_SQL_Parameters(login_prm_names, login_prm_values);
                         long r = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save", loginID, oResult, ContactNO1, Password, 0));
                         if (r > 0)
                         {

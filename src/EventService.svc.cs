@@ -675,11 +675,7 @@ namespace wcfhumanity
                         Int64 LoginId_Out = 0;
                         String Password = "";
 
-                        String[] myParameter_login = { "@LoginID", "@RegistartionID", "@MobileNo", "@Password", "@FirstTimePasswordChanged" };
-                        Object[] myValue_login = { LoginId_Out, SavedRegistartionId, ContactNO1, Password, 0 };
-                        List<SqlParameter> mySqlParameter_login = new List<SqlParameter>();
-                        mySqlParameter_login = SqlHelper.Set_SQL_Parameters(myParameter_login, myValue_login);
-                        Int64 LoginId = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save", (LoginId_Out), (SavedRegistartionId), (ContactNO1),(Password), (0)));
+                        Int64 LoginId = Convert.ToInt64(SqlHelper.ExecuteScalar(connString, "Login_Save", LoginId_Out, SavedRegistartionId, ContactNO1, Password, 0));
                         if (LoginId <= 0)
                             throw new Exception("Registartion Not Successfully.");
                     }
